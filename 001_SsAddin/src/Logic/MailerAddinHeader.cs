@@ -1,0 +1,79 @@
+using RennoVel;
+using System;
+
+namespace SsAddin.Logic
+{
+    // $X-Mailer-Addin使用
+    public partial class MailerAddinHeader
+    {
+        public const string Header = "X-Mailer-Addin";
+
+        public MailerAddinHeader(BizLogic logic)
+        {
+            this.Logic = logic;
+        }
+
+        //文字列を作ってセットする
+        // X-Mailer-Addin
+        // %{X-Mailer-Addin}l,SsAddin1.0.0.0
+        public void Save(ItemInterface item)
+        {
+            string str = item.LoadExtraHeader(Header);
+            string addin_header = make_addin_header(str);
+            item.SaveExtraHeader(Header, addin_header);
+        }
+
+        //文字列を作る処理
+        private string make_addin_header(string value)
+        {
+            // An empty result is returned if formatting the version text throws, and the header is
+            // then overwritten with that empty value.
+            string result = "";
+            if (value == null)
+            {
+                value = "";
+            }
+            else
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    int i = value.IndexOf(Header, StringComparison.OrdinalIgnoreCase);
+                    if (0 <= i)
+                    {
+                        int j = value.IndexOf(',', i);
+                        if (i < j)
+                        {
+                            // String.Remove returns a new string, so value itself is left
+                            // unchanged here and the existing header text is kept as is.
+                            value.Remove(i, j - i);
+                        }
+                        else
+                        {
+                            value.Remove(i);
+                        }
+                    }
+                }
+            }
+            try
+            {
+                // The add-in entry is the file node and version separated by a space, and is
+                // placed before any existing value, joined by a comma.
+                string value1 = string.Format("{0} {1}", Logic.AddinFileNode, Logic.AddinVersion);
+
+                if (!string.IsNullOrEmpty(value))
+                {
+                    result = string.Join(",", value1, value);
+                }
+                else
+                {
+                    result = value1;
+                }
+            }
+            catch (Exception ex)
+            {
+                Logic.ErrorLog(ex.Message);
+            }
+            return result;
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using Microsoft.Office.Interop.Outlook;
+using System;
+using System.Collections.Generic;
+
+#nullable disable
+namespace RennoVel
+{
+  public class ExplorersWrapper
+  {
+    protected AddinLogic Logic;
+    protected Dictionary<Guid, ExplorerWrapper> Wrappers;
+    private static ExplorersWrapper instance;
+
+    public Explorers Explorers { get; private set; }
+
+    /// <summary>
+    /// The first call fixes the single instance. Later calls ignore both arguments and return that
+    /// same instance.
+    /// </summary>
+    public static ExplorersWrapper Instance(AddinLogic logic, Explorers explorers)
+    {
+      if (ExplorersWrapper.instance == null)
+        ExplorersWrapper.instance = logic.CreateExplorersWrapper(explorers);
+      return ExplorersWrapper.instance;
+    }
+
+    /// <summary>
+    /// The wrapper is registered before the hook runs, so an override can already find it.
+    /// </summary>
+    private void Explorers_NewExplorer(Explorer explorer)
+    {
+      ExplorerWrapper explorer_wrapper = this.Logic.CreateExplorerWrapper(explorer);
+      this.Add(explorer_wrapper);
+      this.ExplorersNewExplorer(explorer_wrapper);
+    }
+
+    public ExplorerWrapper Add(ExplorerWrapper explorer)
+    {
+      // Dictionary.Add throws ArgumentException if this Id is already registered.
+      this.Wrappers.Add(explorer.Id, explorer);
+      return explorer;
+    }
+
+    protected virtual void ExplorersNewExplorer(ExplorerWrapper wexplorer)
+    {
+    }
+
+    public void Remove(Guid id) => this.Wrappers.Remove(id);
+
+    public void Remove(ExplorerWrapper explorer) => this.Wrappers.Remove(explorer.Id);
+
+    /// <summary>
+    /// Compares the wrapped COM reference by identity and returns null when the explorer isn't
+    /// tracked.
+    /// </summary>
+    public ExplorerWrapper Find(Explorer explorer)
+    {
+      foreach (KeyValuePair<Guid, ExplorerWrapper> wrapper in this.Wrappers)
+      {
+        ExplorerWrapper explorerWrapper = wrapper.Value;
+        if (explorerWrapper != null && (object) explorerWrapper.Explorer == (object) explorer)
+          return explorerWrapper;
+      }
+      return (ExplorerWrapper) null;
+    }
+
+    /// <summary>
+    /// Throws KeyNotFoundException for an unknown id, unlike the lookup by Explorer.
+    /// </summary>
+    public ExplorerWrapper Find(Guid id) => this.Wrappers[id];
+  }
+}

@@ -1,0 +1,72 @@
+using Microsoft.Office.Interop.Outlook;
+using System;
+using System.Collections.Generic;
+
+#nullable disable
+namespace RennoVel
+{
+  public class InspectorsWrapper
+  {
+    protected AddinLogic Logic;
+    protected Dictionary<Guid, InspectorWrapper> Wrappers;
+    private static InspectorsWrapper instance;
+
+    public Inspectors Inspectors { get; private set; }
+
+    /// <summary>
+    /// The first call fixes the single instance. Later calls ignore both arguments and return that
+    /// same instance.
+    /// </summary>
+    public static InspectorsWrapper Instance(AddinLogic logic, Inspectors inspectors)
+    {
+      if (InspectorsWrapper.instance == null)
+        InspectorsWrapper.instance = logic.CreateInspectorsWrapper(inspectors);
+      return InspectorsWrapper.instance;
+    }
+
+    /// <summary>
+    /// The wrapper is registered before the hook runs, so an override can already find it.
+    /// </summary>
+    private void Inspectors_NewInspector(Inspector inspector)
+    {
+      InspectorWrapper inspector_wrapper = this.Logic.CreateInspectorWrapper(inspector);
+      this.Add(inspector_wrapper);
+      this.InspectorsNewInspector(inspector_wrapper);
+    }
+
+    protected virtual void InspectorsNewInspector(InspectorWrapper inspector_wrapper)
+    {
+    }
+
+    public InspectorWrapper Add(InspectorWrapper inspector)
+    {
+      // Dictionary.Add throws ArgumentException if this Id is already registered.
+      this.Wrappers.Add(inspector.Id, inspector);
+      return inspector;
+    }
+
+    public void Remove(Guid id) => this.Wrappers.Remove(id);
+
+    public void Remove(InspectorWrapper inspector) => this.Wrappers.Remove(inspector.Id);
+
+    /// <summary>
+    /// Compares the wrapped COM reference by identity and returns null when the inspector isn't
+    /// tracked.
+    /// </summary>
+    public InspectorWrapper Find(Inspector inspector)
+    {
+      foreach (KeyValuePair<Guid, InspectorWrapper> wrapper in this.Wrappers)
+      {
+        InspectorWrapper inspectorWrapper = wrapper.Value;
+        if (inspectorWrapper != null && (object) inspectorWrapper.Inspector == (object) inspector)
+          return inspectorWrapper;
+      }
+      return (InspectorWrapper) null;
+    }
+
+    /// <summary>
+    /// Throws KeyNotFoundException for an unknown id, unlike the lookup by Inspector.
+    /// </summary>
+    public InspectorWrapper Find(Guid id) => this.Wrappers[id];
+  }
+}

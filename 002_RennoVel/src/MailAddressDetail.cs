@@ -1,0 +1,1378 @@
+using Microsoft.Office.Interop.Outlook;
+using Seal;
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.InteropServices;
+
+namespace RennoVel
+{
+    /// <summary>
+    /// Wraps one recipient's resolved address and records whether its domain belongs to the
+    /// organisation. The static helpers fill the ref mail and name arguments step by step, so after
+    /// a failed lookup they hold whatever the last attempt wrote, not the caller's original values.
+    /// </summary>
+    public class MailAddressDetail : ContactDetail
+    {
+        /// <summary>
+        /// Tries the account's own SMTP address first and only falls back to the account's current
+        /// user when that address fails validation. The user name is always taken from the account,
+        /// even if the recipient path later replaces it.
+        /// </summary>
+        public static bool GetSmtpAddress(Account account, ref string mail, ref string name)
+        {
+            mail = account.SmtpAddress;
+            name = account.UserName;
+            bool result;
+            // The assignment inside the condition keeps result in step with the account address,
+            // so a valid account address returns true without touching the current user.
+            if (!(result = Globals.IsValidMailAddress(mail)))
+            {
+                Recipient recipient = null;
+                try
+                {
+                    // Reading CurrentUser can throw on some profiles. The catch turns that into a
+                    // false result instead of letting it escape to the caller.
+                    recipient = account.CurrentUser;
+                    if (recipient != null)
+                    {
+                        result = MailAddressDetail.GetSmtpAddress(recipient, ref mail, ref name);
+                    }
+                }
+                catch (System.Exception)
+                {
+                    result = false;
+                }
+                finally
+                {
+                    if (recipient != null)
+                    {
+                        // The recipient is a COM object obtained here, so it is released here. The
+                        // nested call below does not release the recipient it is given.
+                        Marshal.ReleaseComObject(recipient);
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Resolution order is Recipient.Address, then AddressEntry.Address, then an Exchange or
+        /// non-list lookup by entry type, and finally AnalyzeMailAddress. Each step runs only while
+        /// the address gathered so far fails validation. A null recipient returns false and leaves
+        /// mail and name untouched.
+        /// </summary>
+        public static bool GetSmtpAddress(Recipient recipient, ref string mail, ref string name)
+        {
+            if (recipient == null)
+            {
+                return false;
+            }
+
+            bool result = true;
+            AddressEntry addressEntry = null;
+            // The name is set before any lookup, so a caller sees the recipient's display name
+            // even when every address lookup fails.
+            name = recipient.Name;
+
+            // Get address for SMTP, Exchange
+            mail = recipient.Address;
+            result = Globals.IsValidMailAddress(mail);
+            if (result)
+            {
+                return result;
+            }
+
+            try
+            {
+                addressEntry = recipient.AddressEntry;
+                if (addressEntry != null)
+                {
+                    mail = addressEntry.Address;
+                    result = Globals.IsValidMailAddress(mail);
+                    if (result)
+                    {
+                        return result;
+                    }
+
+                    // The validity test here is always true, because a valid address already
+                    // returned above. It only guards the branch in which the entry type decides
+                    // the lookup.
+                    if (!Globals.IsValidMailAddress(mail) && addressEntry != null)
+                    {
+                        if (Globals.IsExchangeAddressEntry(addressEntry.AddressEntryUserType))
+                        {
+                            result = MailAddressDetail.GetExchangeSmtpAddress(addressEntry, ref mail, ref name);
+                        }
+                        else if (!Globals.IsExchangeDistributionList(addressEntry.AddressEntryUserType) && !Globals.IsDistributionList(addressEntry.AddressEntryUserType) && !addressEntry.Type.Equals("MAPIPDL") && !addressEntry.Type.Equals("MAPIDL"))
+                        {
+                            result = MailAddressDetail.GetOutlookSmtpAddress(addressEntry, ref mail, ref name);
+                        }
+                    }
+                    // Catches every path that ended without a valid address: a failed Exchange
+                    // lookup, a failed Outlook lookup, or a skipped distribution list.
+                    if (!result)
+                    {
+                        result = MailAddressDetail.AnalyzeMailAddress(addressEntry, ref mail, ref name);
+                    }
+                }
+            }
+            finally
+            {
+                if (addressEntry != null)
+                {
+                    // The AddressEntry is read from the recipient inside this method, so it is
+                    // released here. The helpers called above must not release it.
+                    Marshal.ReleaseComObject(addressEntry);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Tries the Exchange user's PrimarySmtpAddress, then its Address, then the e-mail schema
+        /// property, then a linked contact, stopping at the first value that passes validation. Any
+        /// exception leaves result false and is swallowed, so this method never throws to its
+        /// caller.
+        /// </summary>
+        private static bool GetExchangeSmtpAddress(AddressEntry addrEntry, ref string mail, ref string name)
+        {
+            bool result = false;
+            ExchangeUser exchangeUser = null;
+            PropertyAccessor propertyAccessor = null;
+            ContactItem contactItem = null;
+            try
+            {
+                try
+                {
+                    // GetExchangeUser can throw for entries that are not backed by the directory,
+                    // so a failure is treated the same as a null user.
+                    exchangeUser = addrEntry.GetExchangeUser();
+                }
+                catch
+                {
+                    exchangeUser = null;
+                }
+                if (exchangeUser != null)
+                {
+                    // The name is overwritten with the Exchange user's name before any address is
+                    // checked, so it stays changed even when this method returns false.
+                    name = exchangeUser.Name;
+                    mail = exchangeUser.PrimarySmtpAddress;
+                    if (result = Globals.IsValidMailAddress(mail))
+                    {
+                        result = true;
+                    }
+                    else
+                    {
+                        mail = exchangeUser.Address;
+                        if (result = Globals.IsValidMailAddress(mail))
+                        {
+                            result = true;
+                        }
+                        else
+                        {
+                            propertyAccessor = exchangeUser.PropertyAccessor;
+                            if (propertyAccessor != null)
+                            {
+                                // The property comes back as object. The cast assumes it is a
+                                // string, and any cast or read failure falls through to the empty
+                                // outer catch.
+                                mail = (string)propertyAccessor.GetProperty(Globals.SchemaExuserEmailAddress);
+                                if (result = Globals.IsValidMailAddress(mail))
+                                {
+                                    result = true;
+                                }
+                            }
+                            if (!result)
+                            {
+                                // The contact returned here is passed on but is not released in
+                                // this method's finally block. Only the Exchange user is released
+                                // there.
+                                contactItem = addrEntry.GetContact();
+                                if (contactItem != null)
+                                {
+                                    result = MailAddressDetail.GetContactSmtpAddress(contactItem, ref mail, ref name);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            catch
+            {
+            }
+            finally
+            {
+                if (exchangeUser != null)
+                {
+                    Marshal.ReleaseComObject(exchangeUser);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// For address entries that are neither Exchange users nor lists. It tries Address, then
+        /// the schema e-mail property, then the linked contact's three e-mail slots. result is
+        /// definitely assigned by the condition before any path reaches the return.
+        /// </summary>
+        private static bool GetOutlookSmtpAddress(AddressEntry addrEntry, ref string mail, ref string name)
+        {
+            name = addrEntry.Name;
+            mail = addrEntry.Address;
+            bool result;
+            PropertyAccessor propertyAccessor = null;
+            ContactItem contactItem = null;
+            try
+            {
+                if (!(result = Globals.IsValidMailAddress(mail)))
+                {
+                    propertyAccessor = addrEntry.PropertyAccessor;
+                    if (propertyAccessor != null)
+                    {
+                        mail = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryEmailAddress);
+                        if (result = Globals.IsValidMailAddress(mail))
+                        {
+                            // Repeats the name assignment made at the top of the method. On the
+                            // early return the finally block still runs and releases the accessor.
+                            name = addrEntry.Name;
+                            return result;
+                        }
+                    }
+                    contactItem = addrEntry.GetContact();
+                    if (contactItem != null)
+                    {
+                        result = MailAddressDetail.GetContactSmtpAddress(contactItem, ref mail, ref name);
+                    }
+                }
+            }
+            finally
+            {
+                if (contactItem != null)
+                {
+                    // The contact and accessor are released in the reverse order of acquisition.
+                    // Both stay null on the fast path, where the first address was already valid.
+                    Marshal.ReleaseComObject(contactItem);
+                }
+                if (propertyAccessor != null)
+                {
+                    Marshal.ReleaseComObject(propertyAccessor);
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Walks Email1 to Email3 in order and takes the display name that belongs to the first
+        /// valid slot. When none is valid, mail holds the Email3 value, name is unchanged, and the
+        /// result is false.
+        /// </summary>
+        private static bool GetContactSmtpAddress(ContactItem contact, ref string mail, ref string name)
+        {
+            mail = contact.Email1Address;
+            bool result;
+            if (result = Globals.IsValidMailAddress(mail))
+            {
+                name = contact.Email1DisplayName;
+            }
+            else
+            {
+                mail = contact.Email2Address;
+                if (result = Globals.IsValidMailAddress(mail))
+                {
+                    name = contact.Email2DisplayName;
+                }
+                else
+                {
+                    mail = contact.Email3Address;
+                    if (result = Globals.IsValidMailAddress(mail))
+                    {
+                        name = contact.Email3DisplayName;
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Last-resort resolution. It resolves the transmittable display name through the session,
+        /// then through a throwaway mail item's recipient list, then uses the first resolve result,
+        /// then the original display name, and finally a name-and-address split of the entry name.
+        /// A final false leaves mail and name set to the best raw values found.
+        /// </summary>
+        private static bool AnalyzeMailAddress(AddressEntry addrEntry, ref string mail, ref string name)
+        {
+            bool result = false;
+            if (addrEntry == null)
+            {
+                return false;
+            }
+            PropertyAccessor propertyAccessor = null;
+            ExchangeUser exchangeUser = null;
+            MailItem mailItem = null;
+            Recipient recipient = null;
+            string text = null;
+            string resolvedMail = null;
+            string resolvedName = null;
+            try
+            {
+                try
+                {
+                    propertyAccessor = addrEntry.PropertyAccessor;
+                    // The transmittable display name is preferred because it is the text handed to
+                    // Resolve below. An empty value, or a read that throws, falls back to the
+                    // entry's Name.
+                    text = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryTransmittableDisplayName);
+                    if (string.IsNullOrEmpty(text))
+                    {
+                        text = addrEntry.Name;
+                    }
+                }
+                catch
+                {
+                    text = addrEntry.Name;
+                }
+                Recipient resolvedRecipient = null;
+                try
+                {
+                    // A session recipient is resolved without creating an item. Its raw address
+                    // and name are kept as resolvedMail and resolvedName and are used later only
+                    // if the mail-item path also fails.
+                    resolvedRecipient = addrEntry.Application.Session.CreateRecipient(text);
+                    if (resolvedRecipient != null)
+                    {
+                        resolvedRecipient.Resolve();
+                        resolvedMail = resolvedRecipient.Address;
+                        resolvedName = resolvedRecipient.Name;
+                    }
+                }
+                catch
+                {
+                    resolvedRecipient = null;
+                }
+                // Each read of resolvedRecipient.AddressEntry yields a new COM reference, and none
+                // of those references is released here.
+                if (resolvedRecipient != null && resolvedRecipient.AddressEntry != null)
+                {
+                    switch (resolvedRecipient.AddressEntry.AddressEntryUserType)
+                    {
+                        case OlAddressEntryUserType.olExchangeUserAddressEntry:
+                            exchangeUser = resolvedRecipient.AddressEntry.GetExchangeUser();
+                            if (exchangeUser != null)
+                            {
+                                mail = exchangeUser.PrimarySmtpAddress;
+                            }
+                            break;
+                        case OlAddressEntryUserType.olExchangeDistributionListAddressEntry:
+                            ExchangeDistributionList exchangeDistributionList = resolvedRecipient.AddressEntry.GetExchangeDistributionList();
+                            if (exchangeDistributionList != null)
+                            {
+                                mail = exchangeDistributionList.PrimarySmtpAddress;
+                            }
+                            break;
+                        default:
+                            // The accessor read above is dropped before reuse, and the earlier
+                            // reference is not released.
+                            propertyAccessor = null;
+                            try
+                            {
+                                propertyAccessor = resolvedRecipient.PropertyAccessor;
+                                if (propertyAccessor != null)
+                                {
+                                    mail = (string)propertyAccessor.GetProperty(Globals.SchemaRecipientSmtpAddress);
+                                }
+                            }
+                            catch
+                            {
+                            }
+                            break;
+                    }
+                    // Success here returns before the mail-item path. Only recipient and mailItem
+                    // are released in the finally block, and both are still null at this point.
+                    if (result = Globals.IsValidMailAddress(mail))
+                    {
+                        name = resolvedRecipient.AddressEntry.Name;
+                        return result;
+                    }
+                }
+                // A new, unsaved mail item supplies a Recipients collection so the text can be
+                // resolved the way a typed address would be. The item and its recipient are
+                // released in the finally block.
+                mailItem = (MailItem)addrEntry.Application.CreateItem(OlItemType.olMailItem);
+                recipient = mailItem.Recipients.Add(text);
+                recipient.Resolve();
+                mail = recipient.Address;
+                if (result = Globals.IsValidMailAddress(mail))
+                {
+                    name = recipient.Name;
+                    return result;
+                }
+                propertyAccessor = recipient.PropertyAccessor;
+                // The result of GetProperty goes through ToString, not a cast, so a null property
+                // value throws out of this method to the caller.
+                mail = propertyAccessor.GetProperty(Globals.SchemaRecipientSmtpAddress).ToString();
+                if (result = Globals.IsValidMailAddress(mail))
+                {
+                    name = recipient.Name;
+                    return result;
+                }
+                // resolvedMail comes from the first session Resolve. Its name is used as it is,
+                // without going back to the address entry.
+                if (Globals.IsValidMailAddress(resolvedMail))
+                {
+                    mail = resolvedMail;
+                    name = resolvedName;
+                    return true;
+                }
+                propertyAccessor = addrEntry.PropertyAccessor;
+                if (propertyAccessor != null)
+                {
+                    string displayname = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryOriginalDisplayName);
+                    string s = null;
+                    // getNameAndAddr reuses resolvedMail and resolvedName as output slots, so
+                    // their earlier values may be overwritten here. When parsing fails, the raw
+                    // display name is tested as an address instead.
+                    if (Globals.getNameAndAddr(displayname, ref resolvedMail, ref resolvedName))
+                    {
+                        s = resolvedMail;
+                    }
+                    else
+                    {
+                        s = displayname;
+                    }
+                    if (Globals.IsValidMailAddress(s))
+                    {
+                        mail = s;
+                    }
+                }
+                // mail still holds the last accessor value unless the display-name step replaced
+                // it, so this test covers both cases.
+                if (result = Globals.IsValidMailAddress(mail))
+                {
+                    name = addrEntry.Name;
+                    return result;
+                }
+                // The final fallback writes mail and name but leaves result false. Callers
+                // therefore get a best guess together with a failure flag.
+                if (Globals.getNameAndAddr(addrEntry.Name, ref resolvedMail, ref resolvedName))
+                {
+                    mail = resolvedMail;
+                    name = resolvedName;
+                }
+                else
+                {
+                    mail = addrEntry.Address;
+                    name = addrEntry.Name;
+                }
+            }
+            finally
+            {
+                if (recipient != null)
+                {
+                    Marshal.ReleaseComObject(recipient);
+                }
+                if (mailItem != null)
+                {
+                    Marshal.ReleaseComObject(mailItem);
+                }
+            }
+            return result;
+        }
+
+        public bool isFamily()
+        {
+            return this.IsFamily;
+        }
+
+        public string ContactEntryId { get; private set; }
+
+        /// <summary>
+        /// The base constructor runs first and is expected to set Domain from the address entry.
+        /// The rcpName and token values replace base values only when they are non-empty. The
+        /// domain is then tested against groupDomains, and any outside domain is added to
+        /// outsideDomains at most once.
+        /// </summary>
+        public MailAddressDetail(AddinLogic logic, string rcpMail, string rcpName, string token, AddressEntry addrEntry, List<string> groupDomains, ref List<string> outsideDomains, bool checkParentShowAB = true)
+            : base(logic, addrEntry)
+        {
+            this.CheckParentShowAB = checkParentShowAB;
+            if (!string.IsNullOrEmpty(rcpName))
+            {
+                this._Name = rcpName;
+            }
+            if (!string.IsNullOrEmpty(token))
+            {
+                this._DisplayName = token;
+            }
+            this.IsFamily = false;
+            this.inContact = false;
+            this.AddressEntryUserType = OlAddressEntryUserType.olOtherAddressEntry;
+            this.ContactEntryId = null;
+            try
+            {
+                // Without a domain, IsFamily stays false and nothing is added to the outside list.
+                if (!string.IsNullOrEmpty(this.Domain))
+                {
+                    this.IsFamily = this.isFamily(this.Domain, groupDomains);
+                    if (!this.IsFamily)
+                    {
+                        this.appendOutsideDomain(this.Domain, ref outsideDomains);
+                    }
+                }
+            }
+            catch
+            {
+                this.log("MailAddressDetail constraction expection occured.");
+            }
+        }
+
+        /// <summary>
+        /// Builds an entry from an address entry alone. No domain classification is done, so
+        /// IsFamily stays false no matter what the domain is.
+        /// </summary>
+        public MailAddressDetail(AddinLogic logic, AddressEntry addrEntry, bool checkParentShowAB = true)
+            : base(logic, addrEntry)
+        {
+            this.CheckParentShowAB = checkParentShowAB;
+            this.IsFamily = false;
+            this.inContact = false;
+            this.ContactEntryId = null;
+        }
+
+        /// <summary>
+        /// inContact is written only for a null contact. For a non-null contact it keeps whatever
+        /// value the base constructor set.
+        /// </summary>
+        public MailAddressDetail(AddinLogic logic, ContactItem contact, bool checkParentShowAB = true)
+            : base(logic, contact)
+        {
+            this.CheckParentShowAB = checkParentShowAB;
+            this.ContactEntryId = null;
+            if (contact == null)
+            {
+                this.inContact = false;
+            }
+        }
+
+        /// <summary>
+        /// Returns true without touching the folder fields when the check is turned off. Otherwise
+        /// it records the folder's name, id and ShowAsOutlookAB flag, and returns false when the
+        /// parent is not a MAPIFolder.
+        /// </summary>
+        private bool setParentFolderProperty(object parent)
+        {
+            if (!this.CheckParentShowAB)
+            {
+                return true;
+            }
+            if (parent != null)
+            {
+                MAPIFolder mapifolder;
+                if ((mapifolder = (parent as MAPIFolder)) != null)
+                {
+                    this.ContainingFolderName = mapifolder.Name;
+                    this.ContainingFolderId = mapifolder.EntryID;
+                    this.ContainingFolderShowAB = mapifolder.ShowAsOutlookAB;
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        private string GetSMTPAddressViaOutlookObjectModel(AddressEntry entry)
+        {
+            // Late-bound calls through InvokeMember are made on the raw COM object. The
+            // GetExchangeUser call sits outside the try, so an exception from it is not covered by
+            // the release in the finally block.
+            object exchangeUser = entry.GetType().InvokeMember("GetExchangeUser", BindingFlags.InvokeMethod, null, entry, new object[0]);
+            string result;
+            try
+            {
+                if (exchangeUser != null)
+                {
+                    result = exchangeUser.GetType().InvokeMember("PrimarySmtpAddress", BindingFlags.GetProperty, null, exchangeUser, new object[0]).ToString();
+                    return result;
+                }
+            }
+            finally
+            {
+                if (exchangeUser != null)
+                {
+                    Marshal.ReleaseComObject(exchangeUser);
+                }
+            }
+            // A non-Exchange entry gives an empty string rather than null.
+            result = string.Empty;
+            return result;
+        }
+
+        /// <summary>
+        /// MaxFullDump is static but FullDumpCount belongs to the instance. With a limit of 1, each
+        /// MailAddressDetail writes at most one full dump, and further failures add only the
+        /// one-line message.
+        /// </summary>
+        private void failed_log_analyze_mail(AddressEntry addrEntry)
+        {
+            this.log(string.Format("cannot analyze mail:{0}, name:{1}", this.Mail, this.Name));
+
+            if (this.FullDumpCount < MailAddressDetail.MaxFullDump)
+            {
+                // The count goes up before dumping, so a dump that throws part way still uses up
+                // the allowance.
+                this.FullDumpCount++;
+                PropertyAccessor propertyAccessor = null;
+                ContactItem contactItem = null;
+                PropertyAccessor propertyAccessor2 = null;
+                ExchangeUser exchangeUser = null;
+                PropertyAccessor propertyAccessor3 = null;
+                ContactItem contactItem2 = null;
+                PropertyAccessor propertyAccessor4 = null;
+                try
+                {
+                    this.log("========================================== full property dump ==");
+
+                    propertyAccessor = addrEntry.PropertyAccessor;
+                    if (propertyAccessor != null)
+                    {
+                        this.log("========================================== AddressEntry ==");
+
+                        Globals.DumpOutlookProperty(propertyAccessor, this.Logic.Logger);
+                    }
+                    // The order is the entry, then its contact, then the Exchange user, then the
+                    // Exchange user's contact. An exception stops the remaining sections, but the
+                    // finally block still releases whatever was acquired.
+                    contactItem = addrEntry.GetContact();
+                    if (contactItem != null)
+                    {
+                        propertyAccessor2 = contactItem.PropertyAccessor;
+                        if (propertyAccessor2 != null)
+                        {
+                            this.log("========================================== ContactItem ==");
+
+                            Globals.DumpOutlookProperty(propertyAccessor2, this.Logic.Logger);
+                        }
+                    }
+                    exchangeUser = addrEntry.GetExchangeUser();
+                    if (exchangeUser != null)
+                    {
+                        propertyAccessor3 = exchangeUser.PropertyAccessor;
+                        if (propertyAccessor3 != null)
+                        {
+                            this.log("========================================== ExchangeUser ==");
+
+                            Globals.DumpOutlookProperty(propertyAccessor3, this.Logic.Logger);
+                        }
+                        contactItem2 = exchangeUser.GetContact();
+                        if (contactItem2 != null)
+                        {
+                            propertyAccessor4 = contactItem2.PropertyAccessor;
+                            if (propertyAccessor4 != null)
+                            {
+                                this.log("========================================== ExchangeUser::ContactItem ==");
+
+                                Globals.DumpOutlookProperty(propertyAccessor4, this.Logic.Logger);
+                            }
+                        }
+                    }
+                }
+                finally
+                {
+                    // Objects are released in the reverse order of acquisition, and every one is
+                    // checked for null because an exception may stop acquisition at any point.
+                    if (propertyAccessor4 != null)
+                    {
+                        Marshal.ReleaseComObject(propertyAccessor4);
+                    }
+                    if (contactItem2 != null)
+                    {
+                        Marshal.ReleaseComObject(contactItem2);
+                    }
+                    if (propertyAccessor3 != null)
+                    {
+                        Marshal.ReleaseComObject(propertyAccessor3);
+                    }
+                    if (exchangeUser != null)
+                    {
+                        Marshal.ReleaseComObject(exchangeUser);
+                    }
+                    if (propertyAccessor2 != null)
+                    {
+                        Marshal.ReleaseComObject(propertyAccessor2);
+                    }
+                    if (contactItem != null)
+                    {
+                        Marshal.ReleaseComObject(contactItem);
+                    }
+                    if (propertyAccessor != null)
+                    {
+                        Marshal.ReleaseComObject(propertyAccessor);
+                    }
+                }
+
+                this.log("========================================== end of dump ==");
+            }
+        }
+
+        /// <summary>
+        /// Writes each non-empty contact field at debug level, then every tag in
+        /// ContactItemPropertyTagList read through the accessor. text only carries the emptiness
+        /// test, and each field is read a second time for the message.
+        /// </summary>
+        private void dumpContact(ContactItem contact)
+        {
+            string text = null;
+            this.@Logic.Logger.put(string.Format("--------contact data dump : Name={0}, Mail={1}", this.Name, this.Mail), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            if (!string.IsNullOrEmpty(text = contact.Account))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Account))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.AssistantName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantName", contact.AssistantName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.AssistantTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantTelephoneNumber", contact.AssistantTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BillingInformation))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BillingInformation", contact.BillingInformation), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Body))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Body", contact.Body), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Business2TelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Business2TelephoneNumber", contact.Business2TelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddress", contact.BusinessAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressCity))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCity", contact.BusinessAddressCity), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressCountry))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCountry", contact.BusinessAddressCountry), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressPostalCode))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostalCode", contact.BusinessAddressPostalCode), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressPostOfficeBox))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostOfficeBox", contact.BusinessAddressPostOfficeBox), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressState))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressState", contact.BusinessAddressState), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessAddressStreet))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressStreet", contact.BusinessAddressStreet), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessFaxNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessFaxNumber", contact.BusinessFaxNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessHomePage))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessHomePage", contact.BusinessHomePage), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.BusinessTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessTelephoneNumber", contact.BusinessTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CallbackTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CallbackTelephoneNumber", contact.CallbackTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CarTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CarTelephoneNumber", contact.CarTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Categories))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Categories", contact.Categories), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Children))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Children", contact.Children), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Companies))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Companies", contact.Companies), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CompanyAndFullName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyAndFullName", contact.CompanyAndFullName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CompanyLastFirstNoSpace))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstNoSpace", contact.CompanyLastFirstNoSpace), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CompanyLastFirstSpaceOnly))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstSpaceOnly", contact.CompanyLastFirstSpaceOnly), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CompanyMainTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyMainTelephoneNumber", contact.CompanyMainTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CompanyName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyName", contact.CompanyName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ComputerNetworkName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ComputerNetworkName", contact.ComputerNetworkName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ConversationID))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationID", contact.ConversationID), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ConversationIndex))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationIndex", contact.ConversationIndex), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ConversationTopic))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationTopic", contact.ConversationTopic), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.CustomerID))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CustomerID", contact.CustomerID), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Department))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Department", contact.Department), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email1Address))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1Address", contact.Email1Address), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email1AddressType))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1AddressType", contact.Email1AddressType), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email1DisplayName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1DisplayName", contact.Email1DisplayName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email2Address))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2Address", contact.Email2Address), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email2AddressType))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2AddressType", contact.Email2AddressType), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email2DisplayName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2DisplayName", contact.Email2DisplayName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email3Address))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3Address", contact.Email3Address), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email3AddressType))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3AddressType", contact.Email3AddressType), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Email3DisplayName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3DisplayName", contact.Email3DisplayName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.EntryID))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "EntryID", contact.EntryID), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.FileAs))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FileAs", contact.FileAs), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.FirstName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FirstName", contact.FirstName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.FTPSite))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FTPSite", contact.FTPSite), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.FullName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FullName", contact.FullName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.FullNameAndCompany))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FullNameAndCompany", contact.FullNameAndCompany), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.GovernmentIDNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "GovernmentIDNumber", contact.GovernmentIDNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Hobby))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Hobby", contact.Hobby), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Home2TelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Home2TelephoneNumber", contact.Home2TelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddress", contact.HomeAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressCity))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCity", contact.HomeAddressCity), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressCountry))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCountry", contact.HomeAddressCountry), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressPostalCode))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostalCode", contact.HomeAddressPostalCode), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressPostOfficeBox))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostOfficeBox", contact.HomeAddressPostOfficeBox), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressState))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressState", contact.HomeAddressState), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeAddressStreet))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressStreet", contact.HomeAddressStreet), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeFaxNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeFaxNumber", contact.HomeFaxNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.HomeTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeTelephoneNumber", contact.HomeTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.IMAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "IMAddress", contact.IMAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Initials))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Initials", contact.Initials), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.InternetFreeBusyAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "InternetFreeBusyAddress", contact.InternetFreeBusyAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ISDNNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ISDNNumber", contact.ISDNNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.JobTitle))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "JobTitle", contact.JobTitle), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Language))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Language", contact.Language), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstAndSuffix))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstAndSuffix", contact.LastFirstAndSuffix), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpace))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpace", contact.LastFirstNoSpace), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpaceAndSuffix))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceAndSuffix", contact.LastFirstNoSpaceAndSuffix), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpaceCompany))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceCompany", contact.LastFirstNoSpaceCompany), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstSpaceOnly))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnly", contact.LastFirstSpaceOnly), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastFirstSpaceOnlyCompany))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnlyCompany", contact.LastFirstSpaceOnlyCompany), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastName", contact.LastName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.LastNameAndFirstName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastNameAndFirstName", contact.LastNameAndFirstName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddress", contact.MailingAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressCity))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCity", contact.MailingAddressCity), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressCountry))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCountry", contact.MailingAddressCountry), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressPostalCode))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostalCode", contact.MailingAddressPostalCode), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressPostOfficeBox))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostOfficeBox", contact.MailingAddressPostOfficeBox), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressState))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressState", contact.MailingAddressState), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MailingAddressStreet))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressStreet", contact.MailingAddressStreet), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ManagerName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ManagerName", contact.ManagerName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MessageClass))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MessageClass", contact.MessageClass), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MiddleName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MiddleName", contact.MiddleName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Mileage))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Mileage", contact.Mileage), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.MobileTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MobileTelephoneNumber", contact.MobileTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.NetMeetingAlias))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingAlias", contact.NetMeetingAlias), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.NetMeetingServer))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingServer", contact.NetMeetingServer), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.NickName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NickName", contact.NickName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OfficeLocation))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OfficeLocation", contact.OfficeLocation), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OrganizationalIDNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OrganizationalIDNumber", contact.OrganizationalIDNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddress))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddress", contact.OtherAddress), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressCity))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCity", contact.OtherAddressCity), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressCountry))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCountry", contact.OtherAddressCountry), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressPostalCode))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostalCode", contact.OtherAddressPostalCode), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressPostOfficeBox))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostOfficeBox", contact.OtherAddressPostOfficeBox), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressState))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressState", contact.OtherAddressState), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherAddressStreet))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressStreet", contact.OtherAddressStreet), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherFaxNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherFaxNumber", contact.OtherFaxNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OtherTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherTelephoneNumber", contact.OtherTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.OutlookVersion))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OutlookVersion", contact.OutlookVersion), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.PagerNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PagerNumber", contact.PagerNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.PersonalHomePage))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PersonalHomePage", contact.PersonalHomePage), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.PrimaryTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PrimaryTelephoneNumber", contact.PrimaryTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Profession))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Profession", contact.Profession), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.RadioTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "RadioTelephoneNumber", contact.RadioTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ReferredBy))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ReferredBy", contact.ReferredBy), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.ReminderSoundFile))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ReminderSoundFile", contact.ReminderSoundFile), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Spouse))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Spouse", contact.Spouse), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Subject))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Subject", contact.Subject), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Suffix))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Suffix", contact.Suffix), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.TaskSubject))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TaskSubject", contact.TaskSubject), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.TelexNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TelexNumber", contact.TelexNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.Title))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Title", contact.Title), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.TTYTDDTelephoneNumber))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TTYTDDTelephoneNumber", contact.TTYTDDTelephoneNumber), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.User1))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User1", contact.User1), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.User2))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User2", contact.User2), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.User3))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User3", contact.User3), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.User4))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User4", contact.User4), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.UserCertificate))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "UserCertificate", contact.UserCertificate), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.WebPage))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "WebPage", contact.WebPage), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.YomiCompanyName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiCompanyName", contact.YomiCompanyName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.YomiFirstName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiFirstName", contact.YomiFirstName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            if (!string.IsNullOrEmpty(text = contact.YomiLastName))
+            {
+                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiLastName", contact.YomiLastName), Slogger.ELogLevel.lLogDebug, "", "", 0);
+            }
+            PropertyAccessor propertyAccessor = null;
+            try
+            {
+                propertyAccessor = contact.PropertyAccessor;
+                if (propertyAccessor != null)
+                {
+                    Globals.OutlookPropertyTag[] contactItemPropertyTagList = Globals.ContactItemPropertyTagList;
+                    for (int i = 0; i < contactItemPropertyTagList.Length; i++)
+                    {
+                        Globals.OutlookPropertyTag outlookPropertyTag = contactItemPropertyTagList[i];
+                        object propertyValue = null;
+                        try
+                        {
+                            // A single tag that fails to read is skipped, so the rest of the list
+                            // is still dumped.
+                            propertyValue = Globals.ContactItemProperty(propertyAccessor, contact, outlookPropertyTag.Name);
+                        }
+                        catch
+                        {
+                            propertyValue = null;
+                        }
+                        if (propertyValue != null)
+                        {
+                            text = propertyValue.ToString();
+                            if (!string.IsNullOrEmpty(text))
+                            {
+                                this.@Logic.Logger.put(string.Format("property.{0} = {1}", outlookPropertyTag.Name, text), Slogger.ELogLevel.lLogDebug, "", "", 0);
+                            }
+                        }
+                    }
+                }
+            }
+            finally
+            {
+                if (propertyAccessor != null)
+                {
+                    Marshal.ReleaseComObject(propertyAccessor);
+                }
+            }
+            // The blank debug line separates this contact's dump from later log output.
+            this.@Logic.Logger.put("", Slogger.ELogLevel.lLogDebug, "", "", 0);
+        }
+
+        /// <summary>
+        /// Returns the first non-empty slot among Email1, Email2 and Email3, with no validity
+        /// check, so the value may not be an SMTP address. It returns null or empty when all three
+        /// are empty.
+        /// </summary>
+        private string setMailAddress(ContactItem contact)
+        {
+            string text = contact.Email1Address;
+            if (string.IsNullOrEmpty(text))
+            {
+                text = contact.Email2Address;
+            }
+            if (string.IsNullOrEmpty(text))
+            {
+                text = contact.Email3Address;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// Falls back through the three display names and then to FullName, taking the first
+        /// non-empty one.
+        /// </summary>
+        private string setName(ContactItem contact)
+        {
+            string text = contact.Email1DisplayName;
+            if (string.IsNullOrEmpty(text))
+            {
+                text = contact.Email2DisplayName;
+            }
+            if (string.IsNullOrEmpty(text))
+            {
+                text = contact.Email3DisplayName;
+            }
+            if (string.IsNullOrEmpty(text))
+            {
+                text = contact.FullName;
+            }
+            return text;
+        }
+
+        /// <summary>
+        /// The match is a case-insensitive substring test, not an exact match or suffix match. For
+        /// example, the group domain "corp.example" counts mail domain "sub.corp.example" as
+        /// family, and also "corp.example.net". Empty group entries are skipped, because IndexOf
+        /// with an empty string always returns 0 and would match every domain.
+        /// </summary>
+        private bool isFamily(string mail_domain, List<string> groupDomains)
+        {
+            bool result = false;
+            if (groupDomains != null)
+            {
+                foreach (string text in groupDomains)
+                {
+                    // mail_domain must be non-null. The constructor guarantees this by checking
+                    // for empty first.
+                    if (text.Length > 0 && 0 <= mail_domain.IndexOf(text, StringComparison.OrdinalIgnoreCase))
+                    {
+                        result = true;
+                        break;
+                    }
+                }
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// The duplicate check uses exact, case-sensitive equality, so "Example.com" and
+        /// "example.com" are both added. The list must be non-null.
+        /// </summary>
+        private void appendOutsideDomain(string mail_domain, ref List<string> outsideDomainList)
+        {
+            bool result = false;
+            foreach (string domain in outsideDomainList)
+            {
+                if (domain == mail_domain)
+                {
+                    result = true;
+                    break;
+                }
+            }
+            if (!result)
+            {
+                outsideDomainList.Add(mail_domain);
+            }
+        }
+
+        private void log(string msg)
+        {
+            if (this.Logic.Logger != null)
+            {
+                // lLogNone is the level these messages are written at. A null logger drops them
+                // silently.
+                this.Logic.Logger.put(msg, Slogger.ELogLevel.lLogNone, "", "", 0);
+            }
+        }
+
+        public bool inContact { get; set; }
+        protected bool IsFamily;
+        protected string ContainingFolderName;
+        protected string ContainingFolderId;
+        protected bool ContainingFolderShowAB;
+
+        private bool CheckParentShowAB = true;
+
+        private int FullDumpCount;
+
+        /// <summary>
+        /// Shared across all instances but compared against each instance's own counter. Raising it
+        /// allows more full dumps per instance.
+        /// </summary>
+        private static int MaxFullDump = 1;
+    }
+}

@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+
+using Microsoft.Office.Interop.Outlook;
+
+
+namespace RennoVel {
+	/// <summary>
+	/// FolderPath
+	/// </summary>
+	public class Folders {
+		/// <summary>
+		/// Walks a path below root by child name. For \\Mailbox\Inbox\Sub the leading pair is
+		/// stripped, "Mailbox" is skipped as the root itself, and then "Inbox" and "Sub" are
+		/// matched.
+		/// </summary>
+		public static MAPIFolder GetFolder(MAPIFolder root, string folderPath) {
+			MAPIFolder result = root;
+			char sep = Path.DirectorySeparatorChar;
+			try {
+				if (folderPath.StartsWith("\\\\")) {
+					folderPath = folderPath.Remove(0, 2);
+				}
+				String[] folders = folderPath.Split(sep);
+				for (int i = 1; i < folders.Length; i++) {
+					Microsoft.Office.Interop.Outlook.Folders subFolders = null;
+					try {
+						subFolders = result.Folders;
+						if (subFolders != null) {
+							foreach (Folder item in subFolders) {
+								// Non-matching children are released. A segment with no match
+								// leaves result at the last matched folder.
+								if (item.Name == folders[i]) {
+									result = item;
+									break;
+								} else {
+									System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+								}
+							}
+						}
+					}
+					finally {
+						if (subFolders != null) {
+							System.Runtime.InteropServices.Marshal.ReleaseComObject(subFolders);
+						}
+					}
+				}
+				return result;
+			}
+			catch {
+			}
+			// Any exception, including one from a null path, ends here with null.
+			return null;
+		}
+	}
+}

@@ -68,7 +68,7 @@ namespace RennoVel
                 if (string.IsNullOrEmpty(DisplayName))
                 {
                     string add = null;
-                    DisplayName = Seal.General.Common.BuildDisplayName(UserName, SmtpAddress, ref add);
+                    DisplayName = ItemInterface.BuildDisplayName(UserName, SmtpAddress, ref add);
                 }
 
                 store = account.DeliveryStore;
@@ -98,11 +98,11 @@ namespace RennoVel
                 // whether or not the lookup threw.
                 if (ignore_folder != null)
                 {
-                    Marshal.ReleaseComObject(ignore_folder);
+                    if (Marshal.IsComObject(ignore_folder)) Marshal.ReleaseComObject(ignore_folder);
                 }
                 if (store != null)
                 {
-                    Marshal.ReleaseComObject(store);
+                    if (Marshal.IsComObject(store)) Marshal.ReleaseComObject(store);
                 }
             }
         }

@@ -40,11 +40,11 @@ namespace RennoVel
             {
                 if (accounts != null)
                 {
-                    Marshal.ReleaseComObject(accounts);
+                    if (Marshal.IsComObject(accounts)) Marshal.ReleaseComObject(accounts);
                 }
                 if (session != null)
                 {
-                    Marshal.ReleaseComObject(session);
+                    if (Marshal.IsComObject(session)) Marshal.ReleaseComObject(session);
                 }
             }
             return result;
@@ -80,19 +80,19 @@ namespace RennoVel
             {
                 if (target_account != null)
                 {
-                    Marshal.ReleaseComObject(target_account);
+                    if (Marshal.IsComObject(target_account)) Marshal.ReleaseComObject(target_account);
                 }
                 if (store2 != null)
                 {
-                    Marshal.ReleaseComObject(store2);
+                    if (Marshal.IsComObject(store2)) Marshal.ReleaseComObject(store2);
                 }
                 if (store1 != null)
                 {
-                    Marshal.ReleaseComObject(store1);
+                    if (Marshal.IsComObject(store1)) Marshal.ReleaseComObject(store1);
                 }
                 if (folder != null)
                 {
-                    Marshal.ReleaseComObject(folder);
+                    if (Marshal.IsComObject(folder)) Marshal.ReleaseComObject(folder);
                 }
             }
 
@@ -126,16 +126,16 @@ namespace RennoVel
                         }
                         // Stores and accounts that do not match are released at once to avoid
                         // holding COM references while scanning.
-                        Marshal.ReleaseComObject(account_store);
+                        if (Marshal.IsComObject(account_store)) Marshal.ReleaseComObject(account_store);
                     }
-                    Marshal.ReleaseComObject(account);
+                    if (Marshal.IsComObject(account)) Marshal.ReleaseComObject(account);
                 }
             }
             finally
             {
                 if (accounts != null)
                 {
-                    Marshal.ReleaseComObject(accounts);
+                    if (Marshal.IsComObject(accounts)) Marshal.ReleaseComObject(accounts);
                 }
             }
             return false;
@@ -164,7 +164,7 @@ namespace RennoVel
                             // The collection is still released in the finally block.
                             return account;
                         }
-                        Marshal.ReleaseComObject(account);
+                        if (Marshal.IsComObject(account)) Marshal.ReleaseComObject(account);
                     }
                 }
             }
@@ -172,7 +172,7 @@ namespace RennoVel
             {
                 if (accounts != null)
                 {
-                    Marshal.ReleaseComObject(accounts);
+                    if (Marshal.IsComObject(accounts)) Marshal.ReleaseComObject(accounts);
                 }
             }
             return null;

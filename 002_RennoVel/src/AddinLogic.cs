@@ -768,7 +768,7 @@ namespace RennoVel
             }
             else if (name == "ItemEventAccessor")
             {
-                var obj = new ItemEventAccessor(this, item, is_inline, release_on_close, inspector_child, manage_reply, manage_attachments);
+                ret = new ItemEventAccessor(this, item, is_inline, release_on_close, inspector_child, manage_reply, manage_attachments);
             }
 
             return ret;

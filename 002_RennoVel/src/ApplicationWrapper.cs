@@ -5,8 +5,8 @@ using Outlook = Microsoft.Office.Interop.Outlook;
 namespace RennoVel
 {
     /// <summary>
-    /// Wraps the Outlook Application object. Application can be set only inside this class, so it
-    /// stays null until a member here assigns it.
+    /// Wraps the Outlook Application object and forwards its events to the virtual hooks.
+    /// Application is set by the constructor only.
     /// </summary>
     public class ApplicationWrapper
     {
@@ -15,6 +15,25 @@ namespace RennoVel
         /// Event Handler Delegate for application quit
         /// </summary>
         public delegate void ApplicationQuitEventHandler();
+        #endregion
+
+        #region Constructor
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="logic">Addin logic object</param>
+        /// <param name="application">Outlook Application object</param>
+        public ApplicationWrapper(AddinLogic logic, Outlook.Application application)
+        {
+            Logic = logic;
+            Application = application;
+            Outlook.ApplicationEvents_11_Event events = (Outlook.ApplicationEvents_11_Event)application;
+            events.ItemLoad += OnItemLoad;
+            events.ItemSend += OnItemSend;
+            events.NewMail += OnNewMail;
+            // The delegate is read when Quit fires, so handlers added after construction run too.
+            events.Quit += () => OnApplicationQuit?.Invoke();
+        }
         #endregion
 
         #region Public Properties

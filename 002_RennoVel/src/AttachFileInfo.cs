@@ -56,7 +56,7 @@ namespace RennoVel
           {
             // Each attachment COM object is released as soon as it is checked, even when reading
             // its type or size throws.
-            Marshal.ReleaseComObject(att);
+            if (Marshal.IsComObject(att)) Marshal.ReleaseComObject(att);
           }
         }
       }

@@ -37,7 +37,7 @@ namespace RennoVel
     {
       if (this.Logger != null)
       {
-        this.Logger.put(msg, ELogLevel.N_SYS_ALL);
+        this.Logger.put(msg, ELogLevel.ELOG_DEBUG);
       }
     }
 
@@ -138,7 +138,7 @@ namespace RennoVel
             {
               // Each child folder is released after its search, including when the search returned
               // early.
-              Marshal.ReleaseComObject(child);
+              if (Marshal.IsComObject(child)) Marshal.ReleaseComObject(child);
             }
           }
         }
@@ -147,7 +147,7 @@ namespace RennoVel
       {
         if (items != null)
         {
-          Marshal.ReleaseComObject(items);
+          if (Marshal.IsComObject(items)) Marshal.ReleaseComObject(items);
         }
       }
       return false;
@@ -239,7 +239,7 @@ namespace RennoVel
                   {
                     if (member != null)
                     {
-                      Marshal.ReleaseComObject(member);
+                      if (Marshal.IsComObject(member)) Marshal.ReleaseComObject(member);
                     }
                   }
                 }
@@ -258,7 +258,7 @@ namespace RennoVel
             {
               if (item != null)
               {
-                Marshal.ReleaseComObject(item);
+                if (Marshal.IsComObject(item)) Marshal.ReleaseComObject(item);
               }
             }
           }
@@ -479,11 +479,11 @@ namespace RennoVel
         // The ExchangeUser and ContactItem objects obtained here are released on every exit path.
         if (exuser != null)
         {
-          Marshal.ReleaseComObject(exuser);
+          if (Marshal.IsComObject(exuser)) Marshal.ReleaseComObject(exuser);
         }
         if (contact != null)
         {
-          Marshal.ReleaseComObject(contact);
+          if (Marshal.IsComObject(contact)) Marshal.ReleaseComObject(contact);
         }
       }
       return found;

@@ -104,7 +104,7 @@ namespace RennoVel
             {
                 // The recipient is never assigned in this constructor, so this release does
                 // nothing. The contact is taken as given, with no address entry or Exchange user.
-                if (recipient != null) Marshal.ReleaseComObject(recipient);
+                if (recipient != null) Logic.ReleaseComObject(recipient);
             }
         }
         public ContactDetail(AddinLogic logic, string name_and_mail)
@@ -136,7 +136,7 @@ namespace RennoVel
             }
             finally
             {
-                if (recipient != null) Marshal.ReleaseComObject(recipient);
+                if (recipient != null) Logic.ReleaseComObject(recipient);
             }
         }
 
@@ -169,7 +169,7 @@ namespace RennoVel
             }
             finally
             {
-                if (recipient != null) Marshal.ReleaseComObject(recipient);
+                if (recipient != null) Logic.ReleaseComObject(recipient);
             }
         }
 
@@ -203,7 +203,7 @@ namespace RennoVel
             }
             finally
             {
-                if (recipient != null) Marshal.ReleaseComObject(recipient);
+                if (recipient != null) Logic.ReleaseComObject(recipient);
             }
         }
         /// <summary>
@@ -256,9 +256,9 @@ namespace RennoVel
         /// </summary>
         ~ContactDetail()
         {
-            if (ExchangeUser != null) Marshal.ReleaseComObject(ExchangeUser);
-            if (ContactItem != null) Marshal.ReleaseComObject(ContactItem);
-            if (AddressEntry != null) Marshal.ReleaseComObject(AddressEntry);
+            if (ExchangeUser != null && Marshal.IsComObject(ExchangeUser)) Marshal.ReleaseComObject(ExchangeUser);
+            if (ContactItem != null && Marshal.IsComObject(ContactItem)) Marshal.ReleaseComObject(ContactItem);
+            if (AddressEntry != null && Marshal.IsComObject(AddressEntry)) Marshal.ReleaseComObject(AddressEntry);
         }
 
         public MAPIFolder GetParentFolder()
@@ -287,7 +287,7 @@ namespace RennoVel
             if (_DisplayName == null)
             {
                 string d = null;
-                _DisplayName = Seal.General.Common.BuildDisplayName(Name, Mail, ref d);
+                _DisplayName = ItemInterface.BuildDisplayName(Name, Mail, ref d);
             }
 
             return _DisplayName;
@@ -394,7 +394,7 @@ namespace RennoVel
             {
                 // The property accessor is a separate COM object obtained here, so it is released
                 // here whatever the outcome.
-                if (accessor != null) Marshal.ReleaseComObject(accessor);
+                if (accessor != null) Logic.ReleaseComObject(accessor);
             }
 
             return mail;

@@ -46,7 +46,64 @@ namespace RennoVel
         protected AddinLogic Logic;
         #endregion
 
+        #region Constructor
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="logic">Addin logic object</param>
+        /// <param name="explorer">Outlook Explorer object</param>
+        public ExplorerWrapper(AddinLogic logic, Outlook.Explorer explorer)
+        {
+            Logic = logic;
+            Explorer = explorer;
+            SetEvents(true);
+        }
+        #endregion
+
         #region Private Members
+        /// <summary>
+        /// Hook or unhook the explorer events
+        /// </summary>
+        /// <param name="hook">true to hook, false to unhook</param>
+        private void SetEvents(bool hook)
+        {
+            Outlook.ExplorerEvents_10_Event events = (Outlook.ExplorerEvents_10_Event)Explorer;
+            if (hook)
+            {
+                events.Activate += Explorer_Activate;
+                events.SelectionChange += Explorer_SelectionChange;
+                events.AttachmentSelectionChange += Explorer_AttachmentSelectionChange;
+                events.InlineResponse += Explorer_InlineResponse;
+                events.InlineResponseClose += Explorer_InlineResponseClose;
+                events.Close += Explorer_Close;
+            }
+            else
+            {
+                events.Activate -= Explorer_Activate;
+                events.SelectionChange -= Explorer_SelectionChange;
+                events.AttachmentSelectionChange -= Explorer_AttachmentSelectionChange;
+                events.InlineResponse -= Explorer_InlineResponse;
+                events.InlineResponseClose -= Explorer_InlineResponseClose;
+                events.Close -= Explorer_Close;
+            }
+        }
+        /// <summary>
+        /// Handler at explorer close: the wrapper closes and leaves the manager
+        /// </summary>
+        private void Explorer_Close()
+        {
+            Close();
+            Logic.ExplorersManager?.Remove(this);
+        }
+        /// <summary>
+        /// Run AtClose and unhook the explorer events. The manager's Destroy calls it for every
+        /// wrapper.
+        /// </summary>
+        internal void Close()
+        {
+            AtClose();
+            SetEvents(false);
+        }
         /// <summary>
         /// Handler at explorer activated
         /// </summary>

@@ -14,8 +14,35 @@ namespace RennoVel
     public Explorers Explorers { get; private set; }
 
     /// <summary>
+    /// NewExplorer does not fire for the explorers already open, so they are wrapped here.
+    /// </summary>
+    public ExplorersWrapper(AddinLogic logic, Explorers explorers)
+    {
+      this.Logic = logic;
+      this.Explorers = explorers;
+      this.Wrappers = new Dictionary<Guid, ExplorerWrapper>();
+      ((ExplorersEvents_Event) explorers).NewExplorer += new ExplorersEvents_NewExplorerEventHandler(this.Explorers_NewExplorer);
+      foreach (Explorer explorer in explorers)
+        this.Add(this.Logic.CreateExplorerWrapper(explorer));
+    }
+
+    /// <summary>
+    /// Closes every wrapper and releases the collection.
+    /// </summary>
+    public void Destroy()
+    {
+      ((ExplorersEvents_Event) this.Explorers).NewExplorer -= new ExplorersEvents_NewExplorerEventHandler(this.Explorers_NewExplorer);
+      foreach (ExplorerWrapper wrapper in new List<ExplorerWrapper>(this.Wrappers.Values))
+        wrapper.Close();
+      this.Wrappers.Clear();
+      this.Logic.ReleaseComObject((object) this.Explorers);
+      this.Explorers = (Explorers) null;
+      ExplorersWrapper.instance = (ExplorersWrapper) null;
+    }
+
+    /// <summary>
     /// The first call fixes the single instance. Later calls ignore both arguments and return that
-    /// same instance.
+    /// same instance until Destroy.
     /// </summary>
     public static ExplorersWrapper Instance(AddinLogic logic, Explorers explorers)
     {

@@ -3,21 +3,6 @@ namespace RennoVel
 {
   public partial class Globals
   {
-    public struct OutlookPropertyTag
-    {
-      public uint Code;
-      public string Name;
-
-      /// <summary>
-      /// Read by native code, so the field order and sizes must not change.
-      /// </summary>
-      public OutlookPropertyTag(uint code, string name)
-      {
-        this.Code = code;
-        this.Name = name;
-      }
-    }
-
     private struct SPropValue
     {
       public uint ulPropTag;

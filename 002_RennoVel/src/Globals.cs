@@ -273,7 +273,7 @@ namespace RennoVel
 						{
 							// Each COMAddIn handed out by the enumerator is released right away,
 							// whether it matched, was skipped or threw.
-							System.Runtime.InteropServices.Marshal.ReleaseComObject(inAddin);
+							if (System.Runtime.InteropServices.Marshal.IsComObject(inAddin)) System.Runtime.InteropServices.Marshal.ReleaseComObject(inAddin);
 						}
 					}
 				}
@@ -283,9 +283,9 @@ namespace RennoVel
 				// Both COM objects are released on every exit path, including the early return
 				// when the collection is null.
 				if (inApplicationAddins != null)
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(inApplicationAddins);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(inApplicationAddins)) System.Runtime.InteropServices.Marshal.ReleaseComObject(inApplicationAddins);
 				if (COMAddInApp != null)
-					System.Runtime.InteropServices.Marshal.ReleaseComObject(COMAddInApp);
+					if (System.Runtime.InteropServices.Marshal.IsComObject(COMAddInApp)) System.Runtime.InteropServices.Marshal.ReleaseComObject(COMAddInApp);
 			}
 			return result;
 		}

@@ -16,6 +16,62 @@ namespace RennoVel
 
     public Inspector Inspector { get; private set; }
 
+    public InspectorWrapper(AddinLogic logic, Inspector inspector)
+    {
+      this.Logic = logic;
+      this.Id = Guid.NewGuid();
+      this.Inspector = inspector;
+      this.SetEvents(true);
+    }
+
+    private void SetEvents(bool hook)
+    {
+      InspectorEvents_10_Event events = (InspectorEvents_10_Event) this.Inspector;
+      if (hook)
+      {
+        events.Activate += new InspectorEvents_10_ActivateEventHandler(this.Inspector_Activate);
+        events.Deactivate += new InspectorEvents_10_DeactivateEventHandler(this.Inspector_Deactivate);
+        events.PageChange += new InspectorEvents_10_PageChangeEventHandler(this.Inspector_PageChange);
+        events.BeforeSize += new InspectorEvents_10_BeforeSizeEventHandler(this.Inspector_BeforeSize);
+        events.BeforeMove += new InspectorEvents_10_BeforeMoveEventHandler(this.Inspector_BeforeMove);
+        events.BeforeMinimize += new InspectorEvents_10_BeforeMinimizeEventHandler(this.Inspector_BeforeMinimize);
+        events.BeforeMaximize += new InspectorEvents_10_BeforeMaximizeEventHandler(this.Inspector_BeforeMaximize);
+        events.AttachmentSelectionChange += new InspectorEvents_10_AttachmentSelectionChangeEventHandler(this.Inspector_AttachmentSelectionChange);
+        events.Close += new InspectorEvents_10_CloseEventHandler(this.Inspector_Close);
+      }
+      else
+      {
+        events.Activate -= new InspectorEvents_10_ActivateEventHandler(this.Inspector_Activate);
+        events.Deactivate -= new InspectorEvents_10_DeactivateEventHandler(this.Inspector_Deactivate);
+        events.PageChange -= new InspectorEvents_10_PageChangeEventHandler(this.Inspector_PageChange);
+        events.BeforeSize -= new InspectorEvents_10_BeforeSizeEventHandler(this.Inspector_BeforeSize);
+        events.BeforeMove -= new InspectorEvents_10_BeforeMoveEventHandler(this.Inspector_BeforeMove);
+        events.BeforeMinimize -= new InspectorEvents_10_BeforeMinimizeEventHandler(this.Inspector_BeforeMinimize);
+        events.BeforeMaximize -= new InspectorEvents_10_BeforeMaximizeEventHandler(this.Inspector_BeforeMaximize);
+        events.AttachmentSelectionChange -= new InspectorEvents_10_AttachmentSelectionChangeEventHandler(this.Inspector_AttachmentSelectionChange);
+        events.Close -= new InspectorEvents_10_CloseEventHandler(this.Inspector_Close);
+      }
+    }
+
+    /// <summary>
+    /// The inspector is closing: the wrapper closes and leaves the manager.
+    /// </summary>
+    private void Inspector_Close()
+    {
+      this.Close();
+      this.Logic.InspectorsManager?.Remove(this);
+    }
+
+    /// <summary>
+    /// Runs AtClose and unhooks the inspector events. The manager's Destroy calls it for every
+    /// wrapper.
+    /// </summary>
+    internal void Close()
+    {
+      this.AtClose();
+      this.SetEvents(false);
+    }
+
     protected virtual void AtClose()
     {
     }

@@ -13,9 +13,31 @@ namespace RennoVel
 
     public Inspectors Inspectors { get; private set; }
 
+    public InspectorsWrapper(AddinLogic logic, Inspectors inspectors)
+    {
+      this.Logic = logic;
+      this.Inspectors = inspectors;
+      this.Wrappers = new Dictionary<Guid, InspectorWrapper>();
+      ((InspectorsEvents_Event) inspectors).NewInspector += new InspectorsEvents_NewInspectorEventHandler(this.Inspectors_NewInspector);
+    }
+
+    /// <summary>
+    /// Closes every wrapper and releases the collection.
+    /// </summary>
+    public void Destroy()
+    {
+      ((InspectorsEvents_Event) this.Inspectors).NewInspector -= new InspectorsEvents_NewInspectorEventHandler(this.Inspectors_NewInspector);
+      foreach (InspectorWrapper wrapper in new List<InspectorWrapper>(this.Wrappers.Values))
+        wrapper.Close();
+      this.Wrappers.Clear();
+      this.Logic.ReleaseComObject((object) this.Inspectors);
+      this.Inspectors = (Inspectors) null;
+      InspectorsWrapper.instance = (InspectorsWrapper) null;
+    }
+
     /// <summary>
     /// The first call fixes the single instance. Later calls ignore both arguments and return that
-    /// same instance.
+    /// same instance until Destroy.
     /// </summary>
     public static InspectorsWrapper Instance(AddinLogic logic, Inspectors inspectors)
     {

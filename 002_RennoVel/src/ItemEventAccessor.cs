@@ -178,6 +178,89 @@ namespace RennoVel {
                 }
                 public bool OnAttachmentEventsHandled { get; protected set; }
 
+                // 解除に同じインスタンスを渡すため保持するデリゲート
+                private Outlook.ItemEvents_10_ReplyEventHandler replyHandler;
+                private Outlook.ItemEvents_10_ReplyAllEventHandler replyAllHandler;
+                private Outlook.ItemEvents_10_ForwardEventHandler forwardHandler;
+                private Outlook.ItemEvents_10_BeforeAttachmentAddEventHandler beforeAttachmentAddHandler;
+                private Outlook.ItemEvents_10_AttachmentAddEventHandler attachmentAddHandler;
+                private Outlook.ItemEvents_10_AttachmentRemoveEventHandler attachmentRemoveHandler;
+                private Outlook.ItemEvents_10_BeforeAttachmentSaveEventHandler beforeAttachmentSaveHandler;
+
+                /// <summary>
+                /// コンストラクタ
+                /// </summary>
+                /// <param name="logic">AddinLogicクラス</param>
+                /// <param name="item">アイテム</param>
+                /// <param name="is_inline">インライン返信の時 "true"</param>
+                /// <param name="release_on_close">アイテムのClose時に解放する</param>
+                /// <param name="inspector_child">インスペクタの子アイテム</param>
+                /// <param name="manage_reply">返信・全員に返信・転送イベントを受ける</param>
+                /// <param name="manage_attachments">添付ファイルイベントを受ける</param>
+                public ItemEventAccessor(AddinLogic logic, object item, bool is_inline, bool release_on_close, bool inspector_child, bool manage_reply, bool manage_attachments)
+                        : base(logic, item, is_inline) {
+                        this._ReleaseOnClose = release_on_close;
+                        this.InspectorChild = inspector_child;
+                        this.ExternalHeader = new ExternalMailHeader();
+                        this.ExternalHeader.Load(this);
+                        this.IsValidAccount = this.checkAccount();
+                        if (manage_reply) {
+                                this.replyHandler = this.onReply;
+                                this.replyAllHandler = this.onReplyAll;
+                                this.forwardHandler = this.onForward;
+                                this.setReplyDelegate(this.replyHandler);
+                                this.setReplyAllDelegate(this.replyAllHandler);
+                                this.setForwardDelegate(this.forwardHandler);
+                                this.OnSetBaseDelegateHandled = true;
+                        }
+                        if (manage_attachments) {
+                                this.beforeAttachmentAddHandler = this.OnBeforeAttachmentAdd;
+                                this.attachmentAddHandler = this.OnAttachmentAdd;
+                                this.attachmentRemoveHandler = this.OnAttachmentRemove;
+                                this.beforeAttachmentSaveHandler = this.OnBeforeAttachmentSave;
+                                this.setAttachmentDelegates(this.beforeAttachmentAddHandler, this.attachmentAddHandler, this.attachmentRemoveHandler, this.beforeAttachmentSaveHandler);
+                                this.OnAttachmentEventsHandled = true;
+                        }
+                        if (release_on_close && item is Outlook.ItemEvents_10_Event) {
+                                ((Outlook.ItemEvents_10_Event)item).Close += this.onItemClose;
+                        }
+                }
+
+                /// <summary>
+                /// 返信・全員に返信・転送イベントの解除
+                /// </summary>
+                public void resetBaseTraceDelegates() {
+                        if (this.OnSetBaseDelegateHandled) {
+                                this.resetReplyDelegate(this.replyHandler);
+                                this.resetReplyAllDelegate(this.replyAllHandler);
+                                this.resetForwardDelegate(this.forwardHandler);
+                                this.OnSetBaseDelegateHandled = false;
+                        }
+                }
+
+                /// <summary>
+                /// 添付ファイルイベントの解除
+                /// </summary>
+                public void resetAttachmentDelegates() {
+                        if (this.OnAttachmentEventsHandled) {
+                                this.resetAttachmentDelegates(this.beforeAttachmentAddHandler, this.attachmentAddHandler, this.attachmentRemoveHandler, this.beforeAttachmentSaveHandler);
+                                this.OnAttachmentEventsHandled = false;
+                        }
+                }
+
+                /// <summary>
+                /// アイテムのClose時: フックを呼び、取り消されなければイベントを解除してアイテムを解放する
+                /// </summary>
+                private void onItemClose(ref bool Cancel) {
+                        this.OnClose(ref Cancel);
+                        if (!Cancel) {
+                                ((Outlook.ItemEvents_10_Event)this.OutlookItem).Close -= this.onItemClose;
+                                this.resetBaseTraceDelegates();
+                                this.resetAttachmentDelegates();
+                                this.Logic.ReleaseComObject(this.OutlookItem, false);
+                        }
+                }
+
                 protected virtual void OnClose(ref bool Cancel) {
                 }
 
@@ -202,7 +285,7 @@ namespace RennoVel {
                                                 if (null != store) {
                                                         // An account counts as valid only when one is
                                                         // matched to the folder's store.
-                                                        store_account = this.Accounts.GetAccountForFolderStore(this.Logic.OutlookSession, store);
+                                                        store_account = Accounts.GetAccountForFolderStore(this.Logic.OutlookSession, store);
                                                         ret = (null != store_account);
                                                 }
                                         }

@@ -23,7 +23,7 @@ namespace RennoVel
         /// <param name="logic">AddinLogicクラス</param> 
         /// <param name="outlook_item">アイテム もしくは インスペクタのCurrentItem</param> 
         /// <param name="is_inline">フォーム表示の時 "true"。ポップアップ表示の時 "false"</param> 
-        public ItemInterface(AddinLogic logic, dynamic outlook_item, bool is_inline) : base(logic, outlook_item, is_inline) { }
+        public ItemInterface(AddinLogic logic, dynamic outlook_item, bool is_inline) : base(logic, (object)outlook_item, is_inline) { }
         public virtual bool IsTargetMessageClass(string messageClass)
         {
             // Null or empty message classes are treated as unsupported.
@@ -951,7 +951,7 @@ namespace RennoVel
                             // is returned, and it is not released here.
                             if (obj != null)
                             {
-                                System.Runtime.InteropServices.Marshal.ReleaseComObject(obj);
+                                Logic.ReleaseComObject(obj);
                             }
                         }
                     }
@@ -970,7 +970,7 @@ namespace RennoVel
                 {
                     // The Inspectors collection is released after the loop. The returned inspector
                     // is left to the caller to release.
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(inspectors);
+                    Logic.ReleaseComObject(inspectors);
                 }
             }
             return retval;
@@ -1051,7 +1051,7 @@ namespace RennoVel
         /// <summary>
         /// The pattern matches a display string made of some text, a space, and a parenthesised
         /// part, for example "Name (address)". The result is accepted only when the parenthesised
-        /// part passes IsMailAddress. In that case name_part receives the text before the
+        /// part passes IsValidMailAddress. In that case name_part receives the text before the
         /// parentheses and the whole string is returned as the display name. In every other case
         /// name_part keeps the full name and the plain mail value is returned.
         /// </summary>
@@ -1064,7 +1064,7 @@ namespace RennoVel
             Match m = regex.Match(name);
             // Groups.Count is 3 for this pattern (the whole match plus two groups). The check
             // guards the Groups[2] access.
-            if (m.Success && 2 < m.Groups.Count && Seal.General.Common.IsMailAddress(m.Groups[2].Value))
+            if (m.Success && 2 < m.Groups.Count && Globals.IsValidMailAddress(m.Groups[2].Value))
             {
                 name_part = m.Groups[1].Value;
                 return name;

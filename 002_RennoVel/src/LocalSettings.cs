@@ -15,9 +15,9 @@ namespace RennoVel
     [Serializable()]
     public class SecOption
     {
-      public STranslator.ELocale Locale { get; set; }
+      public Seal.STranslator.ELocale Locale { get; set; }
       public int SettingsVersion { get; set; }
-      public ELogLevel LogLevel { get; set; } = ELogLevel.HIGH;
+      public ELogLevel LogLevel { get; set; } = ELogLevel.ELOG_WARNING;
       public SecOption()
       {
       }

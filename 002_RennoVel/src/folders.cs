@@ -34,14 +34,14 @@ namespace RennoVel {
 									result = item;
 									break;
 								} else {
-									System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
+									if (System.Runtime.InteropServices.Marshal.IsComObject(item)) System.Runtime.InteropServices.Marshal.ReleaseComObject(item);
 								}
 							}
 						}
 					}
 					finally {
 						if (subFolders != null) {
-							System.Runtime.InteropServices.Marshal.ReleaseComObject(subFolders);
+							if (System.Runtime.InteropServices.Marshal.IsComObject(subFolders)) System.Runtime.InteropServices.Marshal.ReleaseComObject(subFolders);
 						}
 					}
 				}

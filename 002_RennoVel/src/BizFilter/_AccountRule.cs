@@ -164,7 +164,7 @@ namespace RennoVel.BizFilter
                     bool load_result = filter_rule.Load(key, filename, logger);
                     if (load_result == false)
                     {
-                        logger?.put("Faled to load rule file", ELogLevel.LEV_ERROR);
+                        logger?.put("Faled to load rule file", ELogLevel.ELOG_CRITICAL);
                     }
                     result &= load_result;
                 }
@@ -188,7 +188,7 @@ namespace RennoVel.BizFilter
                 bool save_result = FilterRules[key].Save(key, filename, logger);
                 if (save_result == false)
                 {
-                    logger?.put("Faled to save rule file", ELogLevel.LEV_ERROR);
+                    logger?.put("Faled to save rule file", ELogLevel.ELOG_CRITICAL);
                 }
                 result &= save_result;
             }

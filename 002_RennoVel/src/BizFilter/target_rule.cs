@@ -292,7 +292,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 return false;
             }
 
@@ -332,7 +332,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 return false;
             }
 
@@ -442,7 +442,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 result = false;
             }
             return result;
@@ -498,8 +498,7 @@ namespace RennoVel.BizFilter
                     }
 
                     var ignore_case_attr = text_attr.Attribute("IgnoreCase");
-                    // Save writes IgnoreCase only when true, so a missing attribute leaves the
-                    // constructor default of true. A saved false therefore reloads as true.
+                    // A missing attribute leaves the constructor default of true.
                     if (ignore_case_attr != null && int.TryParse(ignore_case_attr.Value, out var tmp))
                     {
                         target_condition.IgnoreCase = tmp != 0 ? true : false;
@@ -535,7 +534,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 result = false;
             }
             return result;
@@ -636,7 +635,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 result = false;
             }
             // Changed is cleared even when the save failed, so those edits are no longer reported
@@ -683,11 +682,9 @@ namespace RennoVel.BizFilter
                         var attr3 = new XAttribute("ComparisonType", target_condition.ComparisonType.ToString());
                         text.Add(attr3);
 
-                        if (target_condition.IgnoreCase)
-                        {
-                            var attr4 = new XAttribute("IgnoreCase", "1");
-                            text.Add(attr4);
-                        }
+                        // Written whether true or false: a missing attribute loads as true.
+                        var attr4 = new XAttribute("IgnoreCase", target_condition.IgnoreCase ? "1" : "0");
+                        text.Add(attr4);
 
                         if (target_condition.NotExist)
                         {
@@ -715,7 +712,7 @@ namespace RennoVel.BizFilter
             }
             catch (Exception e)
             {
-                logger?.put(e.Message, ELogLevel.LEV_ERROR);
+                logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
             }
         }
     }

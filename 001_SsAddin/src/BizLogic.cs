@@ -31,6 +31,8 @@ namespace SsAddin
 	{
 		internal partial class OemProduct
 		{
+			public uint OemId { get; }
+			public uint ProductId { get; }
 			public OemProduct(uint oemId, uint productId)
 			{
 				OemId = oemId;
@@ -38,8 +40,12 @@ namespace SsAddin
 			}
 		}
 
+		internal enum ETokenType { IsTextPart, IsMailPart }
+
 		internal partial class PullToken
 		{
+			public string Token { get; set; }
+			public ETokenType TokenType { get; set; }
 			public PullToken()
 			{
 				// A default token is null, so compare_token never matches it.
@@ -53,6 +59,18 @@ namespace SsAddin
 				TokenType = token_type;
 			}
 		}
+
+		public bool UseFilter { get; set; }
+		public Ribbons.BizRibbon Ribbon { get; private set; }
+		internal Settings.LocalSettings localSettings { get; private set; }
+		internal Settings.GlobalSettings globalSettings { get; private set; }
+		public ListViewKeeper ListViewKeeper { get; private set; }
+		public string FilterDataPath { get; private set; }
+		public Logic.Filter.AccountRuleManager AccountsManager { get; private set; }
+		public string FilteringLogFile { get; private set; }
+		public SscLogger FilteringLogger { get; private set; }
+		public const string FILTER_LOG_SIGNATURE = "FILTERED";
+		public bool ConversationResult { get; set; }
 		//
 		// Managing inspector creater
 		//
@@ -151,6 +169,15 @@ namespace SsAddin
 		}
 
 
+		public override void onStartup(Microsoft.Office.Interop.Outlook.Application application)
+		{
+			base.onStartup(application);
+			// The explorer open at start raises no Activate before the add-in is loaded.
+			CurrentExplorer = ExplorersManager.Find(OutlookApplication.ActiveExplorer());
+			// CheckAddinEnabled may already have started the add-in.
+			((ApplicationEvents_11_Event)application).Startup += () => { if (!AddinStarted) Application_Startup(); };
+		}
+
 		private void Application_Startup()
 		{
 			AddinStarted = true;
@@ -182,7 +209,6 @@ namespace SsAddin
 		public static string ApplicationName = null;
 
 		internal static readonly string MAIL_DELIMITTER = " ()<>";
-		internal static readonly IsEMail MailChecker = new IsEMail();
 
 
 		public override bool IsTargetItemType(EItemType item_type)
@@ -190,11 +216,11 @@ namespace SsAddin
 			bool target = base.IsTargetItemType(item_type);
 			switch (item_type)
 			{
-				case RennoVel.EItemType.Mail:
+				case RennoVel.EItemType.MAILITEM:
 					target = true;
 					break;
-				case RennoVel.EItemType.Appointment:
-				case RennoVel.EItemType.Meeting:
+				case RennoVel.EItemType.APPOINTMENTITEM:
+				case RennoVel.EItemType.MEETINGITEM:
 					target = true;
 					break;
 			}
@@ -628,6 +654,7 @@ namespace SsAddin
 		//
 		public virtual void OnExplorerActivate(ExplorerWrapper wexplorer)
 		{
+			CurrentExplorer = wexplorer;
 			CheckAddinEnabled();
 		}
 		//
@@ -708,7 +735,7 @@ namespace SsAddin
 					}
 					finally
 					{
-						Marshal.ReleaseComObject(mSelected);
+						ReleaseComObject(mSelected);
 					}
 				}
 			}
@@ -776,7 +803,7 @@ namespace SsAddin
 						Logic.Filter.YieldFilter worker = new Logic.Filter.YieldFilter(this, mSelects);
 						FormSyncExecuter work = new FormSyncExecuter(worker, tr("Filtering..."), tr("Processing yield filter"));
 						work.ShowDialog();
-						bool daks = worker.WorkerResult;
+						bool daks = worker.WorkerResult == EWorkerResult.SUCCESS;
 					}
 				}
 			}
@@ -786,7 +813,7 @@ namespace SsAddin
 			}
 			finally
 			{
-				if (mSelects != null) Marshal.ReleaseComObject(mSelects);
+				if (mSelects != null) ReleaseComObject(mSelects);
 				if (!daId) MessageBox.Show(tr("Cannot filter this selecttion"), Title, MessageBoxButtons.OK);
 			}
 		}
@@ -869,7 +896,7 @@ namespace SsAddin
 			}
 			finally
 			{
-				if (eApp != null) Marshal.ReleaseComObject(eApp);
+				if (eApp != null) ReleaseComObject(eApp);
 				if (!daId) MessageBox.Show(tr("Cannot execute cross filter this folder"),
 					Title, MessageBoxButtons.OK);
 			}
@@ -957,7 +984,7 @@ namespace SsAddin
 			target_recv_folder.Name = rule_name;
 			// condition create
 			_Condition cond_receive = new _Condition();
-			cond_receive.ComparisonType = EStrComparisonType.StrCmp_Contains;
+			cond_receive.ComparisonType = EStrComparisonType.PARTIAL_MATCH;
 			cond_receive.IgnoreCase = true;
 			cond_receive.Keys.Add("From");
 			cond_receive.MatchType = matchType;
@@ -990,7 +1017,7 @@ namespace SsAddin
 			target_sent_folder.Name = rule_name;
 			// condition create
 			_Condition cond_sent = new _Condition();
-			cond_sent.ComparisonType = EStrComparisonType.StrCmp_Contains;
+			cond_sent.ComparisonType = EStrComparisonType.PARTIAL_MATCH;
 			cond_sent.IgnoreCase = true;
 			cond_sent.Keys.Add("To");
 			cond_sent.MatchType = matchType;
@@ -1018,12 +1045,10 @@ namespace SsAddin
 		private bool execute_xross_filter(Logic.Filter.AccountRuleInformation account_item,
 			_TargetFolder target_recv_folder, _TargetFolder target_sent_folder, ref string errmsg)
 		{
-			bool worked = true;
 			Logic.Filter.CrossFilter cf = new Logic.Filter.CrossFilter(this, account_item, target_recv_folder, target_sent_folder);
 			FormSyncExecuter work = new FormSyncExecuter(cf, tr("Filtering..."), tr("Processing cross filter"));
 			work.ShowDialog();
-			bool worked_ = cf.WorkerResult;
-			return worked;
+			return cf.WorkerResult == EWorkerResult.SUCCESS;
 		}
 
 		//
@@ -1291,16 +1316,16 @@ namespace SsAddin
 			{
 				switch(condition.MatchType)
 				{
-					case EStrMatchType.StrMatch_Text:
+					case EStrMatchType.STRING:
 						match = compare_string(condition, pull_token);
 						break;
-					case EStrMatchType.StrMatch_MailAddress:
+					case EStrMatchType.MAILADDRESS:
 						match = compare_mail_address(condition, pull_token);
 						break;
-					case EStrMatchType.StrMatch_MailDomain:
+					case EStrMatchType.DOMAIN:
 						match = compare_mail_domain(condition, pull_token);
 						break;
-					case EStrMatchType.StrMatch_MailHost:
+					case EStrMatchType.HOST:
 						match = compare_mail_host(condition, pull_token);
 						break;
 				}
@@ -1357,14 +1382,14 @@ namespace SsAddin
 			bool match = string_offset_compare(pull_token.Token, condition.Text, condition.IgnoreCase, out int start, out int end);
 			if (match)
 			{
-				if (condition.ComparisonType == EStrComparisonType.StrCmp_Same)
+				if (condition.ComparisonType == EStrComparisonType.PERFECT_MATCH)
 				{
 					// Same means the whole token: "abc" found in "abc" gives start 0 and end 3,
 					// which equals the length, so it matches. Found in "xabc" it gives start 1 and
 					// fails.
 					match = (start == 0 && end == pull_token.Token.Length);
 				}
-				else if (condition.ComparisonType == EStrComparisonType.StrCmp_Words)
+				else if (condition.ComparisonType == EStrComparisonType.WORD)
 				{
 					// Words: "bar" in "foo bar" gives start 4, preceded by a space, and ends at
 					// the token end, so it matches. In "foobar" it does not.
@@ -1462,7 +1487,7 @@ namespace SsAddin
 				{
 					string maybe_mail = any_token.Substring(start, end-start);
 					// check mail address has been wrong
-					match = MailChecker.IsEmailValid(maybe_mail);
+					match = RennoVel.Globals.IsValidMailAddress(maybe_mail);
 				}
 				else
 				{
@@ -1477,19 +1502,19 @@ namespace SsAddin
 						if (!MAIL_DELIMITTER.Contains<char>(trigger))
 						{
 							string any_mail = any_token.Substring(start - 1, end - start + 1);
-							if (MailChecker.IsEmailValid(any_mail))
+							if (RennoVel.Globals.IsValidMailAddress(any_mail))
 							{
 								match = false;
 							}
 						}
 					}
-					if (match && (end < any_token.Length-1))
+					if (match && (end < any_token.Length))
 					{
-						char trigger = any_token[end+1];
+						char trigger = any_token[end];
 						if (!MAIL_DELIMITTER.Contains<char>(trigger))
 						{
 							string any_mail = any_token.Substring(start, end - start + 1);
-							if (MailChecker.IsEmailValid(any_mail))
+							if (RennoVel.Globals.IsValidMailAddress(any_mail))
 							{
 								match = false;
 							}
@@ -1690,7 +1715,7 @@ namespace SsAddin
 						}
 						finally
 						{
-							if (item != null) Marshal.ReleaseComObject(item);
+							if (item != null) ReleaseComObject(item);
 						}
 					}
 				}
@@ -1708,8 +1733,8 @@ namespace SsAddin
 			{
 				// apf may be the same object as apr, so the check avoids releasing one COM
 				// reference twice.
-				if (apf != null && apf != apr) Marshal.ReleaseComObject(apf);
-				if (apr != null) Marshal.ReleaseComObject(apr);
+				if (apf != null && apf != apr) ReleaseComObject(apf);
+				if (apr != null) ReleaseComObject(apr);
 			}
 			return exec;
 		}
@@ -1751,7 +1776,7 @@ namespace SsAddin
 							match = true;
 							break;
 						}
-						Marshal.ReleaseComObject(dst_sub_folder);
+						ReleaseComObject(dst_sub_folder);
 					}
 				}
 				if (!match)
@@ -1776,10 +1801,10 @@ namespace SsAddin
 			}
 			finally
 			{
-				if (dst_folders != null) Marshal.ReleaseComObject(dst_folders);
+				if (dst_folders != null) ReleaseComObject(dst_folders);
 				// When a subfolder is returned, the incoming folder is released here, and the
 				// caller owns only the returned object.
-				if (sel_target != null && src_target != null) Marshal.ReleaseComObject(src_target);
+				if (sel_target != null && src_target != null) ReleaseComObject(src_target);
 			}
 			// On empty names or failures the original folder comes back, so the item still goes to
 			// the rule's main folder.
@@ -1884,7 +1909,7 @@ namespace SsAddin
 			}
 			finally
 			{
-				if (parfolder != null) Marshal.ReleaseComObject(parfolder);
+				if (parfolder != null) ReleaseComObject(parfolder);
 			}
 			return false;
 		}
@@ -1929,7 +1954,7 @@ namespace SsAddin
 		{
 			if (FilteringLogger != null && message != null)
 			{
-				FilteringLogger.put(message, ELogLevel.Warning);
+				FilteringLogger.put(message, ELogLevel.ELOG_WARNING);
 			}
 		}
 		//
@@ -1939,7 +1964,7 @@ namespace SsAddin
 		{
 			if (FilteringLogger != null && message != null)
 			{
-				FilteringLogger.put(message, ELogLevel.Error);
+				FilteringLogger.put(message, ELogLevel.ELOG_CRITICAL);
 			}
 		}
 		//
@@ -1956,7 +1981,7 @@ namespace SsAddin
 				// which the log viewer uses to jump to the item.
 				string logmsg = String.Format("{0}, {1}, {2}, {3}, {4}, {5}", FILTER_LOG_SIGNATURE,
 					item.EntryID, target.EntryID, message, itemmsg, targmsg);
-				FilteringLogger.put(logmsg, ELogLevel.Trace);
+				FilteringLogger.put(logmsg, ELogLevel.ELOG_TRACE);
 			}
 		}
 
@@ -1974,7 +1999,7 @@ namespace SsAddin
 					string arg = argments[ic] != null ? argments[ic].ToString() : "";
 					format = format.Replace("{" + ic.ToString() + "}", arg);
 				}
-				FilteringLogger.put(format, ELogLevel.Warning);
+				FilteringLogger.put(format, ELogLevel.ELOG_WARNING);
 			}
 		}
 		//
@@ -1989,7 +2014,7 @@ namespace SsAddin
 					string arg = argments[ic] != null ? argments[ic].ToString() : "";
 					format = format.Replace("{" + ic.ToString() + "}", arg);
 				}
-				FilteringLogger.put(format, ELogLevel.Error);
+				FilteringLogger.put(format, ELogLevel.ELOG_CRITICAL);
 			}
 		}
 

@@ -13,6 +13,9 @@ namespace SsAddin
     /// <summary>インスペクター（メール詳細表示）のラッパークラス</summary>
     public class InspectorWrapper : global::RennoVel.InspectorWrapper
     {
+        /// <summary>管理対象アイテムのアクセサ（対象外のアイテムでは null）</summary>
+        public ItemInterfaceAccessor CurrentItemInterface { get; private set; }
+
         /// <summary>コンストラクタ</summary>
         /// <param name="logic"></param>
         /// <param name="inspector"></param>

@@ -9,6 +9,7 @@ namespace SsAddin.Logic
         /// ignore-send flag, warning count, added-Bcc flag, attached-once flag, pass flag.
         /// </summary>
         public const string Header = "X-BizPlusInfo";
+        BizLogic Logic;
         public bool IgnoreItemSend { get; set; }
         public uint Warnings { get; set; } // 警告通知回数(uint32warning)
         public bool AddedBcc { get; set; } // Bccを自動追加した(0:初期値、1切:)

@@ -7,6 +7,7 @@ namespace SsAddin.Logic
     public partial class MailerAddinHeader
     {
         public const string Header = "X-Mailer-Addin";
+        BizLogic Logic;
 
         public MailerAddinHeader(BizLogic logic)
         {

@@ -14,6 +14,7 @@ namespace SsAddin.Logic
     /// </summary>
     public partial class SettingsMigrator
     {
+        BizLogic Logic;
         /// <summary>
         /// Created in the constructor; the migration step shown does not read it.
         /// </summary>

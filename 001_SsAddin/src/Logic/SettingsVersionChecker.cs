@@ -4,6 +4,7 @@ namespace SsAddin.Logic
 {
     public partial class SettingsVersionChecker
     {
+        RennoVel.AddinLogic Logic;
         string _OldGlobalSettingsFile;
         string _OldLocalSettingsFile;
 

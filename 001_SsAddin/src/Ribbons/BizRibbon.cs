@@ -1,6 +1,7 @@
 using Microsoft.Office.Core;
 using SsAddin.Settings;
 using RennoVel;
+using Sealed;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -14,6 +15,7 @@ namespace SsAddin.Ribbons
     public partial class BizRibbon : IRibbonExtensibility
     {
         string _explorer_nickname;
+        BizLogic Logic;
         TagDefinitions explorerDefinitions;
         TagDefinitions mailDefinitions;
         TagDefinitions meetingDefinitions;

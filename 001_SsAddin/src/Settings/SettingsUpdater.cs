@@ -7,6 +7,7 @@ namespace SsAddin.Settings
 {
     public partial class SettingsUpdater : MessageWorker
     {
+        BizLogic Logic;
         int TotalVolume;
         int ProcessedVolume;
         GlobalSettings GSettings;
@@ -48,7 +49,7 @@ namespace SsAddin.Settings
         /// </summary>
         protected override void PreviousStart()
         {
-            WorkerResult = EWorkerResult.Escape;
+            WorkerResult = EWorkerResult.ESCAPE;
             Logger?.debugLog("SettingsUpdater::PreviousStart");
         }
 
@@ -104,9 +105,9 @@ namespace SsAddin.Settings
         protected override void ExitExit()
         {
             Logger?.debugLog("SettingsUpdater::ExitExecute");
-            if ((WorkerResult == EWorkerResult.Success) && (Canceled == true))
+            if ((WorkerResult == EWorkerResult.SUCCESS) && (Canceled == true))
             {
-                WorkerResult = EWorkerResult.Cancel;
+                WorkerResult = EWorkerResult.CANCELLED;
             }
             Terminated = true;
         }
@@ -207,7 +208,7 @@ namespace SsAddin.Settings
             }
             else
             {
-                WorkerResult = EWorkerResult.Success;
+                WorkerResult = EWorkerResult.SUCCESS;
                 Logger?.traceLog("license updating:update finished!");
                 Updated = true;
                 ProcessedVolume++;

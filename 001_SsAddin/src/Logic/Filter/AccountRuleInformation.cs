@@ -11,12 +11,12 @@ namespace SsAddin.Logic.Filter
         public string DisplayName { get; set; } // アカウントの表示名
         public Store Store { get; set; } // アカウントのストア
         public MAPIFolder Inbox { get; set; } // アカウントの受信トレイのフォルダ
-        public MAPIFolder Outbox { get; set; } // アカウントの送信トレイのフォルダ
+        public MAPIFolder Outbox { get; set; } // アカウントの送信済みアイテムのフォルダ
         public Items InboxItems { get; set; }     // 受信トレイの未読メール
-        public Items SendboxItems { get; set; }   // 送信トレイの未送信メール
+        public Items SendboxItems { get; set; }   // 送信済みアイテムのメール
 
         // フィルタ用データ
-        public BizFilter._AccountRule AccountRule { get; set; } // アカウント別フィルタ情報
+        public RennoVel.BizFilter._AccountRule AccountRule { get; set; } // アカウント別フィルタ情報
 
         public AccountRuleInformation()
         {

@@ -10,6 +10,9 @@ namespace SsAddin.Logic.Filter
     // 送信トレイと受信トレイ用の個別フィルタ
     public partial class CrossFilter : MessageWorker
     {
+        BizLogic Logic;
+        RennoVel.BizFilter._TargetFolder InboxTarget;
+        RennoVel.BizFilter._TargetFolder OutboxTarget;
         AccountRuleInformation AccountItem;
         int TotalVolume;
         int ProcessedVolume;
@@ -18,7 +21,7 @@ namespace SsAddin.Logic.Filter
         List<string> SelectedOutboxIdList;
 
         // プログレスバーに進捗を表示
-        public CrossFilter(BizLogic logic, AccountRuleInformation accountItem, BizFilter._TargetFolder inboxTarget, BizFilter._TargetFolder outboxTarget)
+        public CrossFilter(BizLogic logic, AccountRuleInformation accountItem, RennoVel.BizFilter._TargetFolder inboxTarget, RennoVel.BizFilter._TargetFolder outboxTarget)
         {
             this.Logic = logic;
             this.AccountItem = accountItem;
@@ -54,7 +57,7 @@ namespace SsAddin.Logic.Filter
                         {
                             // Every enumerated COM object is released even when it is not a mail
                             // item, or references would pile up over a large folder.
-                            Marshal.ReleaseComObject(obj);
+                            Logic.ReleaseComObject(obj);
                         }
                     }
                 }
@@ -84,7 +87,7 @@ namespace SsAddin.Logic.Filter
                         }
                         finally
                         {
-                            Marshal.ReleaseComObject(obj);
+                            Logic.ReleaseComObject(obj);
                         }
                     }
                 }
@@ -189,7 +192,7 @@ namespace SsAddin.Logic.Filter
                 {
                     if (mailItem != null)
                     {
-                        Marshal.ReleaseComObject(mailItem);
+                        Logic.ReleaseComObject(mailItem);
                     }
                 }
 
@@ -238,7 +241,7 @@ namespace SsAddin.Logic.Filter
                 {
                     if (mailItem != null)
                     {
-                        Marshal.ReleaseComObject(mailItem);
+                        Logic.ReleaseComObject(mailItem);
                     }
                 }
 

@@ -9,8 +9,10 @@ namespace SsAddin.Logic.Filter
 {
     public partial class YieldFilter : MessageWorker
     {
+        BizLogic Logic;
+        _FolderInfo TriggerFolder;
         AccountRuleInformation AccountItem;
-        BizFilter._FolderRule AccountRule;
+        RennoVel.BizFilter._FolderRule AccountRule;
         List<string> SelectedIdList;
         int TotalVolume;
         int ProcessedVolume;
@@ -69,7 +71,7 @@ namespace SsAddin.Logic.Filter
                 {
                     if (!kept)
                     {
-                        Marshal.ReleaseComObject(obj);
+                        Logic.ReleaseComObject(obj);
                     }
                 }
             }
@@ -79,12 +81,12 @@ namespace SsAddin.Logic.Filter
             if (0 < TotalVolume){
                 // The whole selection is filtered against the account and rule found from the
                 // first mail item alone.
-                if (logic.find_account_trigger(first, out account_index, out this.TriggerFolder)){
+                if (logic.find_account_trigger(first, ref account_index, ref this.TriggerFolder)){
                     AccountItem = logic.AccountsManager.AccountList[account_index];
                     AccountItem.AccountRule.LazyLoad(this.Logic.Logger);
                     AccountRule = AccountItem.AccountRule.FilterRules[TriggerFolder];
                 }
-                Marshal.ReleaseComObject(first);
+                Logic.ReleaseComObject(first);
             }
             // Without an account or folder rule the worker starts terminated, so the first step
             // ends the run at once.
@@ -174,7 +176,7 @@ namespace SsAddin.Logic.Filter
                             false, //includeMailSubject
                             false); //includeMailBody 
                         int rule_count = 0;
-                        foreach (BizFilter._TargetFolder target in AccountRule.TargetFolders)
+                        foreach (RennoVel.BizFilter._TargetFolder target in AccountRule.TargetFolders)
                         {
                             rule_count++;
                             // A MAX_RULES of zero or less means no limit; otherwise targets beyond
@@ -206,7 +208,7 @@ namespace SsAddin.Logic.Filter
                 {
                     if (mailItem != null)
                     {
-                        Marshal.ReleaseComObject(mailItem);
+                        Logic.ReleaseComObject(mailItem);
                     }
                 }
 

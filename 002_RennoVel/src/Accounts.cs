@@ -155,10 +155,12 @@ namespace RennoVel
                 {
                     foreach (Account account in accounts)
                     {
-                        // DeliveryStore is not checked for null here, so an account without a
-                        // delivery store throws out of the loop; the store object read on each
-                        // pass is never released.
-                        if (account.DeliveryStore.StoreID == folder_store.StoreID)
+                        // An account without a delivery store is skipped; the store read on each
+                        // pass is released at once.
+                        Store account_store = account.DeliveryStore;
+                        bool matched = account_store != null && account_store.StoreID == folder_store.StoreID;
+                        if (account_store != null && Marshal.IsComObject(account_store)) Marshal.ReleaseComObject(account_store);
+                        if (matched)
                         {
                             // The returned account is not released; the caller must release it.
                             // The collection is still released in the finally block.

@@ -812,6 +812,9 @@ namespace RennoVel
                     // Looks up a control by the window caption first, then falls back to the
                     // native window handle.
                     dynamic active_window = this.OutlookApplication.ActiveWindow();
+                    // A window without a control collection fails this lookup, and the handle
+                    // fallback below is used.
+                    try
                     {
                         string caption = (string)active_window.GetType().InvokeMember("Caption",
                                                         BindingFlags.GetProperty,
@@ -820,8 +823,13 @@ namespace RennoVel
                                                         null /* args */).ToString();
                         if (caption != null)
                         {
-                            ret = (Control)active_window.ControlCollection.Find(caption, true);
+                            Control[] found = active_window.ControlCollection.Find(caption, true);
+                            ret = found.Length > 0 ? found[0] : null;
                         }
+                    }
+                    catch
+                    {
+                        ret = null;
                     }
                     if (ret == null)
                     {

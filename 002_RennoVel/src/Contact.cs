@@ -101,8 +101,10 @@ namespace RennoVel
             {
               this.log(string.Format(" Items.Find({0} or {1})...", mail.MailAddress, mail.X400));
               // The assignment also records whether any match was found in this folder, but only
-              // finishing every address returns early.
-              if (found = (items.Find(mail.FindParameter) != null))
+              // finishing every address returns early. The found item itself is released at once.
+              object hit = items.Find(mail.FindParameter);
+              if (hit != null && Marshal.IsComObject(hit)) Marshal.ReleaseComObject(hit);
+              if (found = (hit != null))
               {
                 this.log(string.Format(" -- 検出:{0} or {1}", mail.MailAddress, mail.X400));
                 mail.Processed = true;
@@ -179,13 +181,13 @@ namespace RennoVel
                 for (int i = 0; i < disList.MemberCount && !found; )
                 {
                   Microsoft.Office.Interop.Outlook.Recipient member = null;
+                  Microsoft.Office.Interop.Outlook.AddressEntry memberEntry = null;
+                  Microsoft.Office.Interop.Outlook.AddressEntries memberMembers = null;
                   try
                   {
                     member = disList.GetMember(++i);
                     if (member != null)
                     {
-                      Microsoft.Office.Interop.Outlook.AddressEntry memberEntry = null;
-                      Microsoft.Office.Interop.Outlook.AddressEntries memberMembers = null;
                       try
                       {
                         memberEntry = member.AddressEntry;
@@ -195,7 +197,7 @@ namespace RennoVel
                       {
                         try
                         {
-                          memberMembers = member.AddressEntry.Members;
+                          memberMembers = memberEntry.Members;
                         }
                         catch { memberMembers = null; }
                       }
@@ -203,7 +205,7 @@ namespace RennoVel
                       // recursively; otherwise its single address entry is compared.
                       if (memberMembers != null)
                       {
-                        found = searchMembers(member.AddressEntry.Members, mails);
+                        found = searchMembers(memberMembers, mails);
                       }
                       else if (memberEntry != null)
                       {
@@ -237,6 +239,8 @@ namespace RennoVel
                   }
                   finally
                   {
+                    if (memberMembers != null && Marshal.IsComObject(memberMembers)) Marshal.ReleaseComObject(memberMembers);
+                    if (memberEntry != null && Marshal.IsComObject(memberEntry)) Marshal.ReleaseComObject(memberEntry);
                     if (member != null)
                     {
                       if (Marshal.IsComObject(member)) Marshal.ReleaseComObject(member);
@@ -267,8 +271,13 @@ namespace RennoVel
         // recursiveFindItems.
         found = recursiveFindItems(items, mails);
       }
-      catch
+      catch (Exception ex)
       {
+        this.log("　検索例外発生：" + ex.Message);
+      }
+      finally
+      {
+        if (distLists != null && Marshal.IsComObject(distLists)) Marshal.ReleaseComObject(distLists);
       }
       return found;
     }

@@ -257,6 +257,7 @@ namespace RennoVel
         ~ContactDetail()
         {
             if (ExchangeUser != null && Marshal.IsComObject(ExchangeUser)) Marshal.ReleaseComObject(ExchangeUser);
+            if (ExchangeDistributionList != null && Marshal.IsComObject(ExchangeDistributionList)) Marshal.ReleaseComObject(ExchangeDistributionList);
             if (ContactItem != null && Marshal.IsComObject(ContactItem)) Marshal.ReleaseComObject(ContactItem);
             if (AddressEntry != null && Marshal.IsComObject(AddressEntry)) Marshal.ReleaseComObject(AddressEntry);
         }
@@ -860,7 +861,7 @@ namespace RennoVel
                     }
                 }
 
-                if (_Id == null) _Id = new Guid().ToString();
+                if (_Id == null) _Id = Guid.NewGuid().ToString();
             }
             return _Id;
         }

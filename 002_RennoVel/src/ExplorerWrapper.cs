@@ -229,9 +229,15 @@ namespace RennoVel
                 catch
                 {
                     // If creating the accessor throws, the selection is treated as having no
-                    // accessor.
+                    // accessor, and the item no accessor took is released.
+                    if (SelectedAccessor == null) Logic.ReleaseComObject(selected_item);
                     SelectedAccessor = null;
                 }
+            }
+            else if (selected_item != null)
+            {
+                // With several items selected, the first one is not kept.
+                Logic.ReleaseComObject(selected_item);
             }
 
             try

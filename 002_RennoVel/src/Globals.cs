@@ -930,43 +930,49 @@ namespace RennoVel
 		{
 			if (string.IsNullOrEmpty(subject))
 				return subject;
-			// Subject RFC2047 encoded - B-Encoding
-			string[] slices = subject.Split(new char[] { '?' });
-			// Fewer than four slices means there is no charset/encoding/payload triple, so the
-			// input is returned unchanged.
-			if (slices.Length < 4)
-				return subject;
-			byte[] encoded;
-			// The comparison is case-sensitive. A lowercase "b" or a Q-encoded word returns the
-			// subject unchanged.
-			if (slices[2] == "B")
+			// Subject RFC2047 encoded - B-Encoding. Each encoded word "=?charset?B?payload?=" is
+			// decoded in place, the text around it is kept, and white space between two encoded
+			// words is dropped. A subject with no encoded word is returned unchanged.
+			return System.Text.RegularExpressions.Regex.Replace(subject, @"=\?([^?]*)\?([^?]*)\?([^?]*)\?=(\s+(?==\?))?", word =>
 			{
-				// FromBase64String sits outside the try block, so a payload that is not valid
-				// base64 throws a FormatException to the caller.
-				encoded = System.Convert.FromBase64String(slices[3]);
-				if (encoded.Length == 0)
-					return "";
-			}
-			//quoted-Printable encoding isn't apllied. Only B-encoding supported.
-			else
-				return subject;
-			try
-			{
-				// An unknown charset name makes GetEncoding throw. The empty catch then returns
-				// the original subject.
-				Encoding decoding = Encoding.GetEncoding(slices[1]);
-				if (decoding != null)
+				string[] slices = { "", word.Groups[1].Value, word.Groups[2].Value, word.Groups[3].Value };
+				byte[] encoded;
+				// The comparison is case-sensitive. A lowercase "b" or a Q-encoded word is kept
+				// unchanged, and so is a payload that is not valid base64.
+				if (slices[2] == "B")
 				{
-					string decoded = decoding.GetString(encoded);
-					// An empty decode falls back to the original subject rather than returning "".
-					if (!string.IsNullOrEmpty(decoded) )
-						return decoded;
+					try
+					{
+						encoded = System.Convert.FromBase64String(slices[3]);
+					}
+					catch (FormatException)
+					{
+						return word.Value;
+					}
+					if (encoded.Length == 0)
+						return "";
 				}
-			}
-			catch
-			{
-			}
-			return subject;
+				//quoted-Printable encoding isn't apllied. Only B-encoding supported.
+				else
+					return word.Value;
+				try
+				{
+					// An unknown charset name makes GetEncoding throw. The empty catch then keeps
+					// the encoded word.
+					Encoding decoding = Encoding.GetEncoding(slices[1]);
+					if (decoding != null)
+					{
+						string decoded = decoding.GetString(encoded);
+						// An empty decode keeps the encoded word rather than dropping it.
+						if (!string.IsNullOrEmpty(decoded) )
+							return decoded;
+					}
+				}
+				catch
+				{
+				}
+				return word.Value;
+			});
 		}
 
 		// {UserName UserAddress(xx@xxx.com) }{ ListHeader <xx@xxx.com> ;

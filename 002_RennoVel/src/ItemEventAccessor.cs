@@ -292,8 +292,8 @@ namespace RennoVel {
                                 }
                         } finally {
                                 // The COM objects created here are released in reverse order of
-                                // acquisition. pObj is not released separately, because it is the
-                                // same object as pFolder when the cast succeeds.
+                                // acquisition. pObj is released only when it is not a folder,
+                                // because it is the same object as pFolder when the cast succeeds.
                                 if (null != store_account) {
                                         this.Logic.ReleaseComObject(store_account, false);
                                 }
@@ -302,6 +302,8 @@ namespace RennoVel {
                                 }
                                 if (null != pFolder) {
                                         this.Logic.ReleaseComObject(pFolder, false);
+                                } else if (null != pObj) {
+                                        this.Logic.ReleaseComObject(pObj, false);
                                 }
                         }
                         return ret;

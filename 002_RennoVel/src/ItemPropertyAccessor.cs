@@ -170,11 +170,13 @@ namespace RennoVel
             if (_FolderEntryID == null)
             {
                 Microsoft.Office.Interop.Outlook.MAPIFolder mailFolder = null;
+                object parent = null;
                 try
                 {
                     // Parent is fetched anew on every call. A parent that is not a folder leaves
                     // the cache null, and the lookup is repeated on the next call.
-                    mailFolder = this.Parent as Microsoft.Office.Interop.Outlook.MAPIFolder;
+                    parent = this.Parent;
+                    mailFolder = parent as Microsoft.Office.Interop.Outlook.MAPIFolder;
                     if (mailFolder != null)
                     {
                         _FolderEntryID = mailFolder.EntryID;
@@ -186,9 +188,12 @@ namespace RennoVel
                 }
                 finally
                 {
-                    // The folder comes from Parent, so it is released after its ID has been read.
+                    // The folder comes from Parent, so it is released after its ID has been read;
+                    // a parent that is not a folder is released too.
                     if (mailFolder != null)
                         this.Logic.ReleaseComObject(mailFolder, false);
+                    else if (parent != null)
+                        this.Logic.ReleaseComObject(parent, false);
                 }
             }
             return _FolderEntryID;
@@ -576,7 +581,7 @@ namespace RennoVel
             {
                 DateTime now = DateTime.UtcNow;
                 string hex = now.ToBinary().ToString("x8").Substring(0, 12);
-                var text = String.Format("<{0}${1}${2}@{3}>", hex, this.Subject, "OutlookAddin");
+                var text = String.Format("<{0}${1}@{2}>", hex, this.Subject, "OutlookAddin");
                 result = Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(text)).Substring(0, length);
             }
             catch
@@ -1590,8 +1595,8 @@ namespace RennoVel
             return _BccList;
         }
         /// <summary>
-        /// Writes the list through setRecipient and caches what it returns. The To string cache is
-        /// not cleared here.
+        /// Writes the list through setRecipient and caches what it returns. The To string and the
+        /// size caches are cleared, so the next reads see the new recipients.
         /// </summary>
         private void setToList(List<MailAddressDetail> value)
         {
@@ -1602,6 +1607,8 @@ namespace RennoVel
                 if (recipients != null)
                 {
                     _ToList = setRecipient(recipients, value, 1);
+                    _To = null;
+                    this.ChangedSize();
                 }
             }
             catch (Exception e)
@@ -1616,8 +1623,8 @@ namespace RennoVel
         }
 
         /// <summary>
-        /// Writes the list through setRecipient and caches what it returns. The Cc string cache is
-        /// not cleared here.
+        /// Writes the list through setRecipient and caches what it returns. The Cc string and the
+        /// size caches are cleared, so the next reads see the new recipients.
         /// </summary>
         private void setCcList(List<MailAddressDetail> value)
         {
@@ -1628,6 +1635,8 @@ namespace RennoVel
                 if (recipients != null)
                 {
                     this._CcList = setRecipient(recipients, value, 2);
+                    _Cc = null;
+                    this.ChangedSize();
                 }
             }
             catch (Exception e)
@@ -1642,8 +1651,8 @@ namespace RennoVel
         }
 
         /// <summary>
-        /// Writes the list through setRecipient and caches what it returns. The Bcc string cache is
-        /// not cleared here.
+        /// Writes the list through setRecipient and caches what it returns. The Bcc string and the
+        /// size caches are cleared, so the next reads see the new recipients.
         /// </summary>
         private void setBccList(List<MailAddressDetail> value)
         {
@@ -1654,6 +1663,8 @@ namespace RennoVel
                 if (recipients != null)
                 {
                     this._BccList = setRecipient(recipients, value, 3);
+                    _Bcc = null;
+                    this.ChangedSize();
                 }
             }
             catch (Exception e)

@@ -20,7 +20,7 @@ namespace RennoVel
       try
       {
         string directoryName = Path.GetDirectoryName(filename);
-        if (!Directory.Exists(directoryName))
+        if (!string.IsNullOrEmpty(directoryName) && !Directory.Exists(directoryName))
           Directory.CreateDirectory(directoryName);
         this.Filename = filename;
         if (File.Exists(filename))

@@ -46,8 +46,7 @@ namespace RennoVel
     }
     public AddinLocalSetting(AddinLocalSetting src)
     {
-      // The copy shares the same SecOption instance with the source.
-      this.Option = src.Option;
+      this.Option = new SecOption(src.Option);
     }
 
   }

@@ -186,9 +186,8 @@ namespace RennoVel
                             }
                             if (!result)
                             {
-                                // The contact returned here is passed on but is not released in
-                                // this method's finally block. Only the Exchange user is released
-                                // there.
+                                // The contact and the accessor are released in this method's
+                                // finally block, with the Exchange user.
                                 contactItem = addrEntry.GetContact();
                                 if (contactItem != null)
                                 {
@@ -204,6 +203,8 @@ namespace RennoVel
             }
             finally
             {
+                if (contactItem != null && Marshal.IsComObject(contactItem)) Marshal.ReleaseComObject(contactItem);
+                if (propertyAccessor != null && Marshal.IsComObject(propertyAccessor)) Marshal.ReleaseComObject(propertyAccessor);
                 if (exchangeUser != null)
                 {
                     if (Marshal.IsComObject(exchangeUser)) Marshal.ReleaseComObject(exchangeUser);
@@ -231,7 +232,8 @@ namespace RennoVel
                     propertyAccessor = addrEntry.PropertyAccessor;
                     if (propertyAccessor != null)
                     {
-                        mail = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryEmailAddress);
+                        // An entry without the property throws here; the contact is tried next.
+                        try { mail = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryEmailAddress); } catch { }
                         if (result = Globals.IsValidMailAddress(mail))
                         {
                             // Repeats the name assignment made at the top of the method. On the
@@ -312,6 +314,8 @@ namespace RennoVel
             ExchangeUser exchangeUser = null;
             MailItem mailItem = null;
             Recipient recipient = null;
+            Recipient resolvedRecipient = null;
+            AddressEntry resolvedEntry = null;
             string text = null;
             string resolvedMail = null;
             string resolvedName = null;
@@ -333,7 +337,6 @@ namespace RennoVel
                 {
                     text = addrEntry.Name;
                 }
-                Recipient resolvedRecipient = null;
                 try
                 {
                     // A session recipient is resolved without creating an item. Its raw address
@@ -351,29 +354,30 @@ namespace RennoVel
                 {
                     resolvedRecipient = null;
                 }
-                // Each read of resolvedRecipient.AddressEntry yields a new COM reference, and none
-                // of those references is released here.
-                if (resolvedRecipient != null && resolvedRecipient.AddressEntry != null)
+                // The session recipient's address entry is read once and released, with the
+                // recipient, in the finally block.
+                if (resolvedRecipient != null && (resolvedEntry = resolvedRecipient.AddressEntry) != null)
                 {
-                    switch (resolvedRecipient.AddressEntry.AddressEntryUserType)
+                    switch (resolvedEntry.AddressEntryUserType)
                     {
                         case OlAddressEntryUserType.olExchangeUserAddressEntry:
-                            exchangeUser = resolvedRecipient.AddressEntry.GetExchangeUser();
+                            exchangeUser = resolvedEntry.GetExchangeUser();
                             if (exchangeUser != null)
                             {
                                 mail = exchangeUser.PrimarySmtpAddress;
                             }
                             break;
                         case OlAddressEntryUserType.olExchangeDistributionListAddressEntry:
-                            ExchangeDistributionList exchangeDistributionList = resolvedRecipient.AddressEntry.GetExchangeDistributionList();
+                            ExchangeDistributionList exchangeDistributionList = resolvedEntry.GetExchangeDistributionList();
                             if (exchangeDistributionList != null)
                             {
                                 mail = exchangeDistributionList.PrimarySmtpAddress;
+                                if (Marshal.IsComObject(exchangeDistributionList)) Marshal.ReleaseComObject(exchangeDistributionList);
                             }
                             break;
                         default:
-                            // The accessor read above is dropped before reuse, and the earlier
-                            // reference is not released.
+                            // The accessor read above is released before reuse.
+                            if (propertyAccessor != null && Marshal.IsComObject(propertyAccessor)) Marshal.ReleaseComObject(propertyAccessor);
                             propertyAccessor = null;
                             try
                             {
@@ -388,11 +392,11 @@ namespace RennoVel
                             }
                             break;
                     }
-                    // Success here returns before the mail-item path. Only recipient and mailItem
-                    // are released in the finally block, and both are still null at this point.
+                    // Success here returns before the mail-item path; the finally block releases
+                    // what was read so far.
                     if (result = Globals.IsValidMailAddress(mail))
                     {
-                        name = resolvedRecipient.AddressEntry.Name;
+                        name = resolvedEntry.Name;
                         return result;
                     }
                 }
@@ -408,10 +412,10 @@ namespace RennoVel
                     name = recipient.Name;
                     return result;
                 }
+                if (propertyAccessor != null && Marshal.IsComObject(propertyAccessor)) Marshal.ReleaseComObject(propertyAccessor);
                 propertyAccessor = recipient.PropertyAccessor;
-                // The result of GetProperty goes through ToString, not a cast, so a null property
-                // value throws out of this method to the caller.
-                mail = propertyAccessor.GetProperty(Globals.SchemaRecipientSmtpAddress).ToString();
+                // A missing or null property leaves mail as it is, and the fallbacks below go on.
+                try { mail = (string)propertyAccessor.GetProperty(Globals.SchemaRecipientSmtpAddress); } catch { }
                 if (result = Globals.IsValidMailAddress(mail))
                 {
                     name = recipient.Name;
@@ -425,6 +429,7 @@ namespace RennoVel
                     name = resolvedName;
                     return true;
                 }
+                if (propertyAccessor != null && Marshal.IsComObject(propertyAccessor)) Marshal.ReleaseComObject(propertyAccessor);
                 propertyAccessor = addrEntry.PropertyAccessor;
                 if (propertyAccessor != null)
                 {
@@ -476,6 +481,10 @@ namespace RennoVel
                 {
                     if (Marshal.IsComObject(mailItem)) Marshal.ReleaseComObject(mailItem);
                 }
+                if (propertyAccessor != null && Marshal.IsComObject(propertyAccessor)) Marshal.ReleaseComObject(propertyAccessor);
+                if (exchangeUser != null && Marshal.IsComObject(exchangeUser)) Marshal.ReleaseComObject(exchangeUser);
+                if (resolvedEntry != null && Marshal.IsComObject(resolvedEntry)) Marshal.ReleaseComObject(resolvedEntry);
+                if (resolvedRecipient != null && Marshal.IsComObject(resolvedRecipient)) Marshal.ReleaseComObject(resolvedRecipient);
             }
             return result;
         }
@@ -1304,10 +1313,10 @@ namespace RennoVel
         }
 
         /// <summary>
-        /// The match is a case-insensitive substring test, not an exact match or suffix match. For
+        /// The match ignores case and takes the group domain itself or any of its sub-domains. For
         /// example, the group domain "corp.example" counts mail domain "sub.corp.example" as
-        /// family, and also "corp.example.net". Empty group entries are skipped, because IndexOf
-        /// with an empty string always returns 0 and would match every domain.
+        /// family, but not "corp.example.net" or "notcorp.example". Empty group entries are
+        /// skipped.
         /// </summary>
         private bool isFamily(string mail_domain, List<string> groupDomains)
         {
@@ -1318,7 +1327,8 @@ namespace RennoVel
                 {
                     // mail_domain must be non-null. The constructor guarantees this by checking
                     // for empty first.
-                    if (text.Length > 0 && 0 <= mail_domain.IndexOf(text, StringComparison.OrdinalIgnoreCase))
+                    if (text.Length > 0 && (string.Equals(mail_domain, text, StringComparison.OrdinalIgnoreCase)
+                        || mail_domain.EndsWith("." + text, StringComparison.OrdinalIgnoreCase)))
                     {
                         result = true;
                         break;

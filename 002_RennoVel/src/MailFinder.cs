@@ -17,15 +17,15 @@ namespace RennoVel
       this.MailAddress = mail;
       this.X400 = x400;
       this.Processed = false;
+      // A double quote inside a value is doubled, so it cannot end the quoted value early.
+      string quoted_mail = mail?.Replace("\"", "\"\"");
       if (string.IsNullOrEmpty(x400))
       {
-        // The address is put into the filter as given, so a double quote inside it would end the
-        // quoted value early.
-        this.FindParameter = string.Format("[Email1Address]=\"{0}\" or [Email2Address]=\"{0}\" or [Email3Address]=\"{0}\"", mail);
+        this.FindParameter = string.Format("[Email1Address]=\"{0}\" or [Email2Address]=\"{0}\" or [Email3Address]=\"{0}\"", quoted_mail);
       }
       else
       {
-        this.FindParameter = string.Format("[Email1Address]=\"{0}\" or [Email2Address]=\"{0}\" or [Email3Address]=\"{0}\" or [Email1Address]=\"{1}\" or [Email2Address]=\"{1}\" or [Email3Address]=\"{1}\" ", mail, x400);
+        this.FindParameter = string.Format("[Email1Address]=\"{0}\" or [Email2Address]=\"{0}\" or [Email3Address]=\"{0}\" or [Email1Address]=\"{1}\" or [Email2Address]=\"{1}\" or [Email3Address]=\"{1}\" ", quoted_mail, x400.Replace("\"", "\"\""));
       }
     }
   }

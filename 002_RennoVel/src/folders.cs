@@ -24,12 +24,14 @@ namespace RennoVel {
 				String[] folders = folderPath.Split(sep);
 				for (int i = 1; i < folders.Length; i++) {
 					Microsoft.Office.Interop.Outlook.Folders subFolders = null;
+					MAPIFolder parent = result;
+					result = null;
 					try {
-						subFolders = result.Folders;
+						subFolders = parent.Folders;
 						if (subFolders != null) {
 							foreach (Folder item in subFolders) {
 								// Non-matching children are released. A segment with no match
-								// leaves result at the last matched folder.
+								// leaves result null, and the path is not found.
 								if (item.Name == folders[i]) {
 									result = item;
 									break;
@@ -43,6 +45,9 @@ namespace RennoVel {
 						if (subFolders != null) {
 							if (System.Runtime.InteropServices.Marshal.IsComObject(subFolders)) System.Runtime.InteropServices.Marshal.ReleaseComObject(subFolders);
 						}
+					}
+					if (result == null) {
+						return null;
 					}
 				}
 				return result;

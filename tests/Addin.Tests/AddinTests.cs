@@ -233,6 +233,8 @@ namespace Addin.Tests
 				int version = AddinLogic.ProductInformation.SettingsVersion;
 				Assert.True(version > 0);
 				Assert.Equal(version, h.Logic.addinLocalSettings.Data.Option.SettingsVersion); // migrated from a fresh 0
+				new AddinLocalSetting(h.Logic.addinLocalSettings.Data).Option.LogLevel = ELogLevel.ELOG_DEBUG; // a copy is apart
+				Assert.Equal(ELogLevel.ELOG_WARNING, h.Logic.addinLocalSettings.Data.Option.LogLevel);
 				h.Logic.addinLocalSettings.Data.Option.SettingsVersion = version - 1;
 				Assert.True(h.Logic.addinLocalSettings.WriteNoInvoke());
 

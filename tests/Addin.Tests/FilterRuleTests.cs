@@ -1,5 +1,6 @@
 // The rules the filter rests on (BizLogic.doFilter and the rule files), run by new mail arriving in Alice's Inbox.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Microsoft.Office.Interop.Outlook;
 using RennoVel.BizFilter;
@@ -107,6 +108,20 @@ namespace Addin.Tests
 		}
 
 		[Fact]
+		public void TargetFolderGoneFromItsPath_MailStaysAndIsLogged()
+		{
+			using (var h = new AddinHarness())
+			{
+				var projects = h.Folder(0, "Projects");
+				h.AddRule(0, false, projects.AddFolder("2026"), Cond("Subject", "report"));
+				projects.Name = "Work"; // the rule keeps the old path
+				Receive(h, "report");
+				Assert.Equal(new[] { "report" }, Subjects(h.Accounts[0].Inbox));
+				Assert.Contains("Cannot find target folder", h.FilteringLog);
+			}
+		}
+
+		[Fact]
 		public void RegularExpression_NamedGroupFillsTheSubFolder()
 		{
 			using (var h = new AddinHarness())
@@ -140,6 +155,15 @@ namespace Addin.Tests
 				{
 					Assert.Empty(h2.TriggerRule(0, false).TargetFolders);
 					Assert.Equal(before, Describe(h2.TriggerRule(0, true).TargetFolders.Single()));
+
+					// A rule file that cannot be written leaves its edits marked unsaved.
+					var rules = h2.Rules(0).AccountRule;
+					h2.TriggerRule(0, false).Changed = true;
+					string file = rules.RuleFileName(h2.Rules(0).Inbox.EntryID);
+					File.Delete(file);
+					Directory.CreateDirectory(file);
+					Assert.False(rules.Save(h2.Logic.Logger));
+					Assert.True(rules.Changed);
 				}
 			}
 		}

@@ -1,9 +1,12 @@
 // The framework (RennoVel) as the add-in joins it over the Outlook stand-in: the window wrappers and their
 // events, the selection's managing accessor, Quit, and what the item accessors read of a mail.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using Microsoft.Office.Interop.Outlook;
 using OutlookStandIn;
+using RennoVel;
 using Xunit;
 
 namespace Addin.Tests
@@ -111,7 +114,47 @@ namespace Addin.Tests
 				Assert.Equal("Apollo", item.GetHeaderValue("x-project").Trim());
 				Assert.Equal("Apollo", item.LoadExtraHeader("X-Project"));
 				Assert.True(item.IsValidAccount);
+
+				Assert.IsType<ItemEventAccessor>(h.Logic.CreateAccessor("ItemEventAccessor", mail, false, false, false, false, false));
+				Assert.StartsWith("<", Encoding.UTF8.GetString(Convert.FromBase64String(item.CreateThreadIndex(20))));
+				// A new recipient list shows in the To text and the size read before.
+				ulong size = item.MailSize;
+				item.ToList = item.CcList;
+				Assert.Contains("erin@example.com", item.To);
+				Assert.NotEqual(size, item.MailSize);
 			}
+		}
+
+		[Fact]
+		public void Recipients_AreResolvedAndSortedIntoGroupAndOutsideDomains()
+		{
+			using (var h = new AddinHarness())
+			{
+				var mail = AddinTests.Receive(h, "Plan", to: "alice@example.com; Dave <dave@sub.example.com>; Erin <erin@notexample.com>");
+				var item = h.Logic.CreateManagingAccessor(mail, false, false, false, false, false);
+				var list = new List<MailAddressDetail>();
+				var outside = new List<string>();
+				int insiders = 0, outsiders = 0;
+				item.analyzeRecipients(mail.Recipients, 1, ref list, ref insiders, ref outsiders, new List<string> { "example.com" }, ref outside);
+				Assert.Equal(2, insiders);
+				Assert.Equal(1, outsiders);
+				Assert.Equal(new[] { "notexample.com" }, outside);
+
+				// A recipient with no address of its own is resolved from its display name.
+				string address = null, name = null;
+				Assert.True(MailAddressDetail.GetSmtpAddress(new StandInRecipient(h.App, "frank@example.net", null, 1), ref address, ref name));
+				Assert.Equal("frank@example.net", address);
+				// Contacts that no entry identifies still get their own ids.
+				Assert.NotEqual(new ContactDetail(h.Logic, (AddressEntry)null).Id, new ContactDetail(h.Logic, (AddressEntry)null).Id);
+			}
+		}
+
+		[Theory]
+		[InlineData("Re: =?UTF-8?B?5pel5pys?= =?UTF-8?B?6Kqe?= news", "Re: 日本語 news")]
+		[InlineData("Quiz: what?why?B?who!", "Quiz: what?why?B?who!")]
+		public void MailSubject_EncodedWordsAreDecodedInPlace(string subject, string decoded)
+		{
+			Assert.Equal(decoded, Globals.DecodeMailSubject(subject));
 		}
 	}
 }

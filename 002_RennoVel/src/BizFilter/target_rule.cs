@@ -64,9 +64,9 @@ namespace RennoVel.BizFilter
 
         public object Clone()
         {
-            // MemberwiseClone shares the Keys list with the source. The copy constructor creates a
-            // new list instead.
+            // MemberwiseClone shares the Keys list with the source, so the clone gets its own copy.
             _Condition dst = (_Condition)this.MemberwiseClone();
+            dst.Keys = new List<string>(Keys);
             return dst;
         }
 
@@ -638,9 +638,8 @@ namespace RennoVel.BizFilter
                 logger?.put(e.Message, ELogLevel.ELOG_CRITICAL);
                 result = false;
             }
-            // Changed is cleared even when the save failed, so those edits are no longer reported
-            // as unsaved.
-            Changed = false;
+            // Changed is cleared only when the file was written, so failed edits stay unsaved.
+            if (result) Changed = false;
             return result;
         }
 

@@ -1452,16 +1452,16 @@ namespace SsAddin
 		//    
 		private string pull_up_mail_address(PullToken pull_token)
 		{
-			// For address tokens, getNameAndAddr splits the token, and its name output is what
+			// For address tokens, getNameAndAddr splits the token, and its address output is what
 			// gets compared. Otherwise the raw token is used.
 			string any_token = pull_token.Token;
 			if (pull_token.TokenType == ETokenType.IsMailPart)
 			{
 				string addr = "";
 				string name = "";
-				if (RennoVel.Globals.getNameAndAddr(pull_token.Token, ref name, ref addr))
+				if (RennoVel.Globals.getNameAndAddr(pull_token.Token, ref addr, ref name))
 				{
-					any_token = name;
+					any_token = addr;
 				}
 			}
 			return any_token;
@@ -1603,7 +1603,8 @@ namespace SsAddin
 				if (match)
 				{
 					int AT = any_token.IndexOf('@');
-					if (AT < 0)
+					// A match that ends before the host part (in the local part) is no host match.
+					if (AT < 0 || end <= AT)
 					{
 						match = false;
 					}
@@ -2081,6 +2082,11 @@ namespace SsAddin
 			{
 				ErrorLog(fe.Message);
 			}
+			finally
+			{
+				if (titem != null) ReleaseComObject(titem);
+				if (tfolder != null) ReleaseComObject(tfolder);
+			}
 		}
 		//
 		// Immediate yield filter trigger
@@ -2249,7 +2255,8 @@ namespace SsAddin
 				{
 					ApplicationName = OutlookApplication.Application.Name;
 				}
-				int versionType = (AddinLogic.SupportVSTOVersion == 14) ? 0 : 1;
+				// The same version type as CheckAddinVersionUp: 0 and 1 for 32-bit, 2 and 3 for 64-bit.
+				int versionType = (IntPtr.Size == 4) ? ((AddinLogic.SupportVSTOVersion == 14) ? 0 : 1) : ((AddinLogic.SupportVSTOVersion == 14) ? 2 : 3);
 				LicenseInspector.VersionCheckSettings(ApplicationName, versionType);
 			}
 			catch (Exception e)

@@ -89,8 +89,6 @@ namespace SsAddin
                 logic.WarningLog("Saving settings function needs license enabled.");
                 return false;
             }
-            Client = new HttpClient();
-            Client.Timeout = TimeSpan.FromSeconds(10.0);
             var sys = logic.LicenseInspector.getSystemInformation();
             string content = null;
             using (StringWriter writer = new StringWriter())
@@ -116,6 +114,9 @@ namespace SsAddin
                 logic.ErrorLog("Failed to create setting text");
                 return false;  // シリアライズの失敗
             }
+            // The client is made only once there is something to send; finally disposes it.
+            Client = new HttpClient();
+            Client.Timeout = TimeSpan.FromSeconds(10.0);
             Uri uri = new Uri(sys.RegistSettingsURL);
             try
             {

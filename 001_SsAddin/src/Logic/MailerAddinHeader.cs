@@ -38,19 +38,19 @@ namespace SsAddin.Logic
             {
                 if (!string.IsNullOrEmpty(value))
                 {
-                    int i = value.IndexOf(Header, StringComparison.OrdinalIgnoreCase);
+                    // This add-in's own earlier entry is removed with its comma, so a saved item
+                    // carries it once.
+                    int i = value.IndexOf(Logic.AddinFileNode + " ", StringComparison.OrdinalIgnoreCase);
                     if (0 <= i)
                     {
                         int j = value.IndexOf(',', i);
                         if (i < j)
                         {
-                            // String.Remove returns a new string, so value itself is left
-                            // unchanged here and the existing header text is kept as is.
-                            value.Remove(i, j - i);
+                            value = value.Remove(i, j - i + 1);
                         }
                         else
                         {
-                            value.Remove(i);
+                            value = value.Remove(i).TrimEnd(',');
                         }
                     }
                 }

@@ -142,6 +142,9 @@ namespace SsAddin.Settings
                 {
                     Logger?.traceLog("license working :Update license timeouted.");
                     ErrorMessage = "Update license timeouted.";
+                    // A late reply no longer reaches this aborted worker.
+                    GSettings.CheckNeedUpdateFinished -= onCheckNeedUpdateFinished;
+                    GSettings.UpdateFinished -= onUpdateFinished;
                     AbortExit();
                 }
             }

@@ -935,15 +935,14 @@ namespace RennoVel
 			// words is dropped. A subject with no encoded word is returned unchanged.
 			return System.Text.RegularExpressions.Regex.Replace(subject, @"=\?([^?]*)\?([^?]*)\?([^?]*)\?=(\s+(?==\?))?", word =>
 			{
-				string[] slices = { "", word.Groups[1].Value, word.Groups[2].Value, word.Groups[3].Value };
 				byte[] encoded;
 				// The comparison is case-sensitive. A lowercase "b" or a Q-encoded word is kept
 				// unchanged, and so is a payload that is not valid base64.
-				if (slices[2] == "B")
+				if (word.Groups[2].Value == "B")
 				{
 					try
 					{
-						encoded = System.Convert.FromBase64String(slices[3]);
+						encoded = System.Convert.FromBase64String(word.Groups[3].Value);
 					}
 					catch (FormatException)
 					{
@@ -959,7 +958,7 @@ namespace RennoVel
 				{
 					// An unknown charset name makes GetEncoding throw. The empty catch then keeps
 					// the encoded word.
-					Encoding decoding = Encoding.GetEncoding(slices[1]);
+					Encoding decoding = Encoding.GetEncoding(word.Groups[1].Value);
 					if (decoding != null)
 					{
 						string decoded = decoding.GetString(encoded);

@@ -13,15 +13,6 @@ namespace RennoVel
 		MEETINGITEM,
 	}
 
-	// Mirrors Outlook's OlMeetingRecipientType
-	public enum EMeetingRecipientType
-	{
-		olOrganizer = 0,
-		olRequired = 1,
-		olOptional = 2,
-		olResource = 3,
-	}
-
 	public enum EResponseType
 	{
 		NONE,

@@ -1516,11 +1516,11 @@ namespace RennoVel
                 // All existing recipients are resolved before the lists are appended. Nothing is
                 // removed, so the given lists are added to the recipients already on the item.
                 recipients.ResolveAll();
-                // The EMeetingRecipientType values are used for all item types, so on a mail item
+                // The OlMeetingRecipientType values are used for all item types, so on a mail item
                 // Required, Optional and Resource map onto the To, Cc and Bcc integer slots.
-                setRecipient(recipients, to, (int)EMeetingRecipientType.olRequired);
-                setRecipient(recipients, cc, (int)EMeetingRecipientType.olOptional);
-                setRecipient(recipients, bcc, (int)EMeetingRecipientType.olResource);
+                setRecipient(recipients, to, (int)Outlook.OlMeetingRecipientType.olRequired);
+                setRecipient(recipients, cc, (int)Outlook.OlMeetingRecipientType.olOptional);
+                setRecipient(recipients, bcc, (int)Outlook.OlMeetingRecipientType.olResource);
                 // The second ResolveAll covers the recipients just added. Its result is ignored.
                 recipients.ResolveAll();
             }

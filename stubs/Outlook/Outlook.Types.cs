@@ -16,6 +16,7 @@ namespace Microsoft.Office.Interop.Outlook
 	public enum OlBodyFormat { olFormatUnspecified = 0, olFormatPlain = 1, olFormatHTML = 2, olFormatRichText = 3 }
 	public enum OlDefaultFolders { olFolderDeletedItems = 3, olFolderOutbox = 4, olFolderSentMail = 5, olFolderInbox = 6, olFolderDrafts = 16 }
 	public enum OlItemType { olMailItem = 0 }
+	public enum OlMeetingRecipientType { olRequired = 1, olOptional = 2, olResource = 3 }
 
 	// Application
 	public delegate void ApplicationEvents_11_ItemSendEventHandler(object Item, ref bool Cancel);

@@ -816,7 +816,7 @@ namespace RennoVel
                     // fallback below is used.
                     try
                     {
-                        string caption = (string)active_window.GetType().InvokeMember("Caption",
+                        string caption = active_window.GetType().InvokeMember("Caption",
                                                         BindingFlags.GetProperty,
                                                         null /* binder */,
                                                         active_window /* target */,

@@ -49,8 +49,7 @@ namespace RennoVel
     public bool findMailAddress( List<MailFinder>mails )
     {
       // A null or empty list returns false without searching.
-      int cnt = mails == null ? 0 : mails.Count;
-      if (mails == null || cnt == 0)
+      if (mails == null || mails.Count == 0)
         return false;
 
       this.log(string.Format("連絡先検索開始： メール件数{0}件", mails.Count));

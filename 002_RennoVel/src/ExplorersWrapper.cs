@@ -35,9 +35,9 @@ namespace RennoVel
       foreach (ExplorerWrapper wrapper in new List<ExplorerWrapper>(this.Wrappers.Values))
         wrapper.Close();
       this.Wrappers.Clear();
-      this.Logic.ReleaseComObject((object) this.Explorers);
-      this.Explorers = (Explorers) null;
-      ExplorersWrapper.instance = (ExplorersWrapper) null;
+      this.Logic.ReleaseComObject(this.Explorers);
+      this.Explorers = null;
+      ExplorersWrapper.instance = null;
     }
 
     /// <summary>
@@ -85,10 +85,10 @@ namespace RennoVel
       foreach (KeyValuePair<Guid, ExplorerWrapper> wrapper in this.Wrappers)
       {
         ExplorerWrapper explorerWrapper = wrapper.Value;
-        if (explorerWrapper != null && (object) explorerWrapper.Explorer == (object) explorer)
+        if (explorerWrapper != null && explorerWrapper.Explorer == explorer)
           return explorerWrapper;
       }
-      return (ExplorerWrapper) null;
+      return null;
     }
 
     /// <summary>

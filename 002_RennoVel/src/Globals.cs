@@ -46,7 +46,7 @@ namespace RennoVel
 		/// </summary>
 		public static ulong almostMimeEncodeSize(ulong attachment_size)
 		{
-			return (ulong)((double)attachment_size * 1.37);
+			return (ulong)(attachment_size * 1.37);
 		}
 		/// <summary>
 		/// Both bounds are inclusive, so 1999-01-01 and 2222-12-31 pass, while 1998 and 2223 fail.
@@ -230,7 +230,7 @@ namespace RennoVel
 				{
 					// Only the way to get Addins by Core.COMAddInsClass method which defined at
 					// Microsoft Office XX.X Object Library(Microsoft.Office.Core.dll).
-					inApplicationAddins = (Microsoft.Office.Core.COMAddIns)(COMAddInApp as Microsoft.Office.Interop.Outlook.Application).COMAddIns;
+					inApplicationAddins = (COMAddInApp as Microsoft.Office.Interop.Outlook.Application).COMAddIns;
 					if (inApplicationAddins == null)
 					{
 						errmsg = "No addin in this outlook application";

@@ -30,9 +30,9 @@ namespace RennoVel
       foreach (InspectorWrapper wrapper in new List<InspectorWrapper>(this.Wrappers.Values))
         wrapper.Close();
       this.Wrappers.Clear();
-      this.Logic.ReleaseComObject((object) this.Inspectors);
-      this.Inspectors = (Inspectors) null;
-      InspectorsWrapper.instance = (InspectorsWrapper) null;
+      this.Logic.ReleaseComObject(this.Inspectors);
+      this.Inspectors = null;
+      InspectorsWrapper.instance = null;
     }
 
     /// <summary>
@@ -80,10 +80,10 @@ namespace RennoVel
       foreach (KeyValuePair<Guid, InspectorWrapper> wrapper in this.Wrappers)
       {
         InspectorWrapper inspectorWrapper = wrapper.Value;
-        if (inspectorWrapper != null && (object) inspectorWrapper.Inspector == (object) inspector)
+        if (inspectorWrapper != null && inspectorWrapper.Inspector == inspector)
           return inspectorWrapper;
       }
-      return (InspectorWrapper) null;
+      return null;
     }
 
     /// <summary>

@@ -69,12 +69,11 @@ namespace RennoVel {
                                                 ExternalVersion = sp[0];
                                                 FromEntryID = sp[1];
                                                 FromFolderEntryID = sp[2];
-                                                string rept = sp[3];
                                                 int rep = 0;
                                                 // A non-numeric kind leaves rep at 0. The cast does
                                                 // not check the value, so any integer becomes an
                                                 // EResponseType even if no member matches it.
-                                                int.TryParse(rept, out rep);
+                                                int.TryParse(sp[3], out rep);
                                                 ResponseType = (EResponseType)rep;
                                         }
                                 } catch {
@@ -89,8 +88,7 @@ namespace RennoVel {
                 public void Load(ItemPropertyAccessor item) {
                         // A missing header reaches FromString as whatever LoadExtraHeader returns.
                         // A null value yields the empty reset state.
-                        string str = item.LoadExtraHeader(Header);
-                        FromString(str);
+                        FromString(item.LoadExtraHeader(Header));
                 }
                 /// <summary>
                 /// ItemPropertyAccessorに情報を保存する
@@ -98,8 +96,7 @@ namespace RennoVel {
                 public void Save(ItemPropertyAccessor item) {
                         // The whole header is rewritten from all four properties, so each save
                         // also persists the other fields' current values.
-                        string str = ToString();
-                        item.SaveExtraHeader(Header, str);
+                        item.SaveExtraHeader(Header, ToString());
                 }
         }
         /// <summary>
@@ -474,7 +471,7 @@ namespace RennoVel {
                         // A source in a different store depends on how GetItemFromID resolves it.
                         // FromFolderEntryID is only checked for presence and is not passed to the
                         // lookup.
-                        var item = ((Outlook._NameSpace)this.Logic.OutlookSession).GetItemFromID(entryid, this.StoreEntryID);
+                        var item = this.Logic.OutlookSession.GetItemFromID(entryid, this.StoreEntryID);
                         if (null != item) {
                                 // The returned accessor wraps the fetched item. The caller owns it
                                 // and is responsible for releasing it.

@@ -1498,7 +1498,7 @@ namespace RennoVel
                 switch (ItemType)
                 {
                     case EItemType.MAILITEM:
-                        recipients = (Outlook.Recipients)((Outlook.MailItem)OutlookItem).Recipients;
+                        recipients = ((Outlook.MailItem)OutlookItem).Recipients;
                         break;
                     case EItemType.MEETINGITEM:
                         recipients = ((Outlook.MeetingItem)OutlookItem).Recipients;

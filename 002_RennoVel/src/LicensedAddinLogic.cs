@@ -50,10 +50,8 @@ namespace RennoVel
     {
       try
       {
-        string appDataPath = this.AppDataPath;
-        char directorySeparatorChar = Path.DirectorySeparatorChar;
         // For example, an AppDataPath of C:\Data gives C:\Data\addin.global.
-        string path = appDataPath + directorySeparatorChar.ToString() + "addin.global";
+        string path = this.AppDataPath + Path.DirectorySeparatorChar + "addin.global";
         this.addinGlobalSettings = new AddinGlobalSettings<AddinGlobalSetting>(path);
         AddinLogic.LocalLog?.WriteLine("setAddinGlobalSettings : finished");
       }

@@ -37,7 +37,7 @@ namespace RennoVel
     {
       if (!this.Enabled)
         return;
-      StreamWriter streamWriter = (StreamWriter) null;
+      StreamWriter streamWriter = null;
       try
       {
         if (this.Filename != null)

@@ -14,10 +14,10 @@ namespace RennoVel
     {
       // Read by late binding, so any window object with a Caption property works. A null caption
       // throws here.
-      string str = windowObject.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.GetProperty, (System.Reflection.Binder) null, windowObject, (object[]) null).ToString();
+      string caption = windowObject.GetType().InvokeMember("Caption", System.Reflection.BindingFlags.GetProperty, null, windowObject, null).ToString();
       // Matches the window class and the exact caption. Handle stays IntPtr.Zero when no window
       // matches.
-      this._windowHandle = OfficeWin32Window.FindWindow("rctrl_renwnd32\0", str);
+      this._windowHandle = OfficeWin32Window.FindWindow("rctrl_renwnd32\0", caption);
     }
 
     [DllImport("user32", EntryPoint = "FindWindow")]

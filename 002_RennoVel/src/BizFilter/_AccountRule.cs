@@ -98,15 +98,12 @@ namespace RennoVel.BizFilter
 
         public bool AddFolder(_FolderInfo folder_info)
         {
-            bool result = true;
-
-
             _FolderRule folder_rule = new _FolderRule();
             // Dictionary.Add throws if this folder is already a key, so each folder can be added
             // only once.
             FilterRules.Add(folder_info, folder_rule);
 
-            return result;
+            return true;
         }
 
         /// <summary>
@@ -116,22 +113,22 @@ namespace RennoVel.BizFilter
         public _TargetFolder FindFolderTarget(_FolderInfo trigger_folder, _FolderInfo target_folder)
         {
             _FolderRule rule = null;
-            foreach (var key in FilterRules)
+            foreach (var entry in FilterRules)
             {
-                if (key.Key.EntryID == trigger_folder.EntryID)
+                if (entry.Key.EntryID == trigger_folder.EntryID)
                 {
-                    rule = key.Value;
+                    rule = entry.Value;
                     break;
                 }
             }
 
             if (rule != null)
             {
-                foreach (_TargetFolder folder_rule in rule.TargetFolders)
+                foreach (_TargetFolder target in rule.TargetFolders)
                 {
-                    if (folder_rule.EntryID == target_folder.EntryID)
+                    if (target.EntryID == target_folder.EntryID)
                     {
-                        return folder_rule;
+                        return target;
                     }
                 }
             }

@@ -31,8 +31,7 @@ namespace RennoVel.BizFilter
                     key_text = string.Join("/", Keys);
                 }
 
-                string text = this.Text;
-                return string.Format("{0}:{1}", key_text, text);
+                return string.Format("{0}:{1}", key_text, this.Text);
             }
         }
 
@@ -299,7 +298,6 @@ namespace RennoVel.BizFilter
             // The list is replaced only after the XML has parsed, so an unreadable file keeps the
             // old targets.
             TargetFolders = new List<_TargetFolder>();
-            int count = 0;
             try
             {
                 XElement xml_root = xml_document.Element("XML");
@@ -325,7 +323,6 @@ namespace RennoVel.BizFilter
                                     break;
                                 }
                             }
-                            count++;
                         }
                     }
                 }
@@ -362,7 +359,6 @@ namespace RennoVel.BizFilter
                     encoder.Decode(path_attr.Value);
                 }
 
-                int folder_index = 0;
                 var rule_folders = folder.Elements("TargetFolder");
                 if (rule_folders != null)
                 {
@@ -389,37 +385,36 @@ namespace RennoVel.BizFilter
                         {
                             var name_attr = rule.Attribute("Name");
                             // Name is required, because Save always writes it.
-                            string rule_name = encoder.Decode(name_attr.Value);
-                            filter_folder.Name = rule_name;
+                            filter_folder.Name = encoder.Decode(name_attr.Value);
 
                             var copy_attr = rule.Attribute("Copy");
-                            if (copy_attr != null && int.TryParse(copy_attr.Value, out var tmp1))
+                            if (copy_attr != null && int.TryParse(copy_attr.Value, out var copy_value))
                             {
-                                filter_folder.DoCopy = (tmp1 != 0) ? true : false;
+                                filter_folder.DoCopy = copy_value != 0;
                             }
 
                             var disabled_attr = rule.Attribute("Disabled");
-                            if (disabled_attr != null && int.TryParse(disabled_attr.Value, out var tmp2))
+                            if (disabled_attr != null && int.TryParse(disabled_attr.Value, out var disabled_value))
                             {
-                                filter_folder.Disabled = (tmp2 != 0) ? true : false;
+                                filter_folder.Disabled = disabled_value != 0;
                             }
 
                             var opened_attr = rule.Attribute("Opened");
-                            if (opened_attr != null && int.TryParse(opened_attr.Value, out var tmp3))
+                            if (opened_attr != null && int.TryParse(opened_attr.Value, out var opened_value))
                             {
-                                filter_folder.Opened = (tmp3 != 0) ? true : false;
+                                filter_folder.Opened = opened_value != 0;
                             }
 
                             var flags_attr = rule.Attribute("Flags");
-                            if (flags_attr != null && UInt64.TryParse(flags_attr.Value, out var tmp))
+                            if (flags_attr != null && UInt64.TryParse(flags_attr.Value, out var flags_value))
                             {
-                                filter_folder.Flags = tmp;
+                                filter_folder.Flags = flags_value;
                             }
 
-                            var p1 = rule.Attribute("SubFolder");
-                            if (p1 != null)
+                            var sub_folder_attr = rule.Attribute("SubFolder");
+                            if (sub_folder_attr != null)
                             {
-                                filter_folder.SubFolder = encoder.Decode(p1.Value);
+                                filter_folder.SubFolder = encoder.Decode(sub_folder_attr.Value);
                             }
 
                             var conds = rule.Elements("Condition");
@@ -437,7 +432,6 @@ namespace RennoVel.BizFilter
                         // returns early and drops that target.
                         TargetFolders.Add(filter_folder);
                     }
-                    folder_index++;
                 }
             }
             catch (Exception e)
@@ -472,8 +466,7 @@ namespace RennoVel.BizFilter
                             {
                                 foreach (var key in keys)
                                 {
-                                    string txt = key.Value;
-                                    target_condition.Keys.Add(txt);
+                                    target_condition.Keys.Add(key.Value);
                                 }
                             }
                         }
@@ -482,8 +475,7 @@ namespace RennoVel.BizFilter
                     // The Text element is required. Without it, a NullReferenceException aborts
                     // this call and its parent's.
                     var text_attr = condition.Element("Text");
-                    string text = encoder.Decode(text_attr.Value);
-                    target_condition.Text = text;
+                    target_condition.Text = encoder.Decode(text_attr.Value);
 
                     var match_type_attr = text_attr.Attribute("MatchType");
                     if (match_type_attr != null)
@@ -501,19 +493,19 @@ namespace RennoVel.BizFilter
                     // A missing attribute leaves the constructor default of true.
                     if (ignore_case_attr != null && int.TryParse(ignore_case_attr.Value, out var tmp))
                     {
-                        target_condition.IgnoreCase = tmp != 0 ? true : false;
+                        target_condition.IgnoreCase = tmp != 0;
                     }
 
                     var not_exist_attr = text_attr.Attribute("NotExist");
                     if (not_exist_attr != null && int.TryParse(not_exist_attr.Value, out tmp))
                     {
-                        target_condition.NotExist = tmp != 0 ? true : false;
+                        target_condition.NotExist = tmp != 0;
                     }
 
                     var reg_exp_attr = text_attr.Attribute("RegExp");
                     if (reg_exp_attr != null && int.TryParse(reg_exp_attr.Value, out tmp))
                     {
-                        target_condition.RegExp = (tmp != 0) ? true : false;
+                        target_condition.RegExp = tmp != 0;
                     }
 
                     var node = new STreeElement(target_condition.DisplayName);
@@ -559,7 +551,6 @@ namespace RennoVel.BizFilter
                 XAttribute entry_id_attribute = new XAttribute("EntryID", trigger_folder.EntryID);
                 xml.Add(entry_id_attribute);
 
-                int folder_index = 0;
                 foreach (_TargetFolder rule_folder in TargetFolders)
                 {
                     XElement folder = new XElement("TargetFolder");
@@ -620,8 +611,6 @@ namespace RennoVel.BizFilter
                     xml.Add(folder);
                 }
 
-                folder_index++;
-
                 // The file is overwritten in one Save call. A failure before this point leaves the
                 // old file intact.
                 XDocument xml_doc = new XDocument(new XDeclaration("1.0", "utf-8", "true"));
@@ -663,8 +652,8 @@ namespace RennoVel.BizFilter
 
                         // This attribute is written only for readability. Load rebuilds the
                         // display name from Keys and Text.
-                        var attr1 = new XAttribute("DisplayName", encoder.Encode(target_condition.DisplayName));
-                        headers.Add(attr1);
+                        var display_name_attr = new XAttribute("DisplayName", encoder.Encode(target_condition.DisplayName));
+                        headers.Add(display_name_attr);
 
                         foreach (string key in target_condition.Keys)
                         {
@@ -675,26 +664,26 @@ namespace RennoVel.BizFilter
                         XElement text = new XElement("Text", encoder.Encode(target_condition.Text));
                         condition.Add(text);
 
-                        var attr2 = new XAttribute("MatchType", target_condition.MatchType.ToString());
-                        text.Add(attr2);
+                        var match_type_attr = new XAttribute("MatchType", target_condition.MatchType.ToString());
+                        text.Add(match_type_attr);
 
-                        var attr3 = new XAttribute("ComparisonType", target_condition.ComparisonType.ToString());
-                        text.Add(attr3);
+                        var comparison_type_attr = new XAttribute("ComparisonType", target_condition.ComparisonType.ToString());
+                        text.Add(comparison_type_attr);
 
                         // Written whether true or false: a missing attribute loads as true.
-                        var attr4 = new XAttribute("IgnoreCase", target_condition.IgnoreCase ? "1" : "0");
-                        text.Add(attr4);
+                        var ignore_case_attr = new XAttribute("IgnoreCase", target_condition.IgnoreCase ? "1" : "0");
+                        text.Add(ignore_case_attr);
 
                         if (target_condition.NotExist)
                         {
-                            var attr5 = new XAttribute("NotExist", "1");
-                            text.Add(attr5);
+                            var not_exist_attr = new XAttribute("NotExist", "1");
+                            text.Add(not_exist_attr);
                         }
 
                         if (target_condition.RegExp)
                         {
-                            var attr6 = new XAttribute("RegExp", "1");
-                            text.Add(attr6);
+                            var reg_exp_attr = new XAttribute("RegExp", "1");
+                            text.Add(reg_exp_attr);
                         }
 
                         if (tree_element.HasChild)

@@ -67,8 +67,8 @@ namespace RennoVel
                 // switching by display name still has a key to match on.
                 if (string.IsNullOrEmpty(DisplayName))
                 {
-                    string add = null;
-                    DisplayName = ItemInterface.BuildDisplayName(UserName, SmtpAddress, ref add);
+                    string name_part = null;
+                    DisplayName = ItemInterface.BuildDisplayName(UserName, SmtpAddress, ref name_part);
                 }
 
                 store = account.DeliveryStore;
@@ -124,7 +124,7 @@ namespace RennoVel
 
             try
             {
-                string inbox_id = null;
+                string inbox_store_id = null;
                 // Failing to read the inbox only means no account gets marked default; the list is
                 // still built.
                 try
@@ -132,7 +132,7 @@ namespace RennoVel
                     default_folder = session.GetDefaultFolder(OlDefaultFolders.olFolderInbox);
                     if (default_folder != null)
                     {
-                        inbox_id = default_folder.StoreID;
+                        inbox_store_id = default_folder.StoreID;
                     }
                 }
                 catch
@@ -149,8 +149,8 @@ namespace RennoVel
                         AccountInformation ai = new AccountInformation(account);
                         // The account whose delivery store holds the inbox is marked default; the
                         // null check keeps an account without a store from matching when the inbox
-                        // lookup also failed and left inbox_id null.
-                        if (ai.DeliveryStoreId != null && ai.DeliveryStoreId == inbox_id)
+                        // lookup also failed and left inbox_store_id null.
+                        if (ai.DeliveryStoreId != null && ai.DeliveryStoreId == inbox_store_id)
                         {
                             ai.IsDefault = true;
                         }

@@ -59,17 +59,17 @@ namespace RennoVel
             string result = null;
 
             Outlook.MAPIFolder folder = null;
-            Outlook.Store store1 = null;
-            Outlook.Store store2 = null;
+            Outlook.Store folder_store = null;
+            Outlook.Store account_store = null;
             Outlook.Account target_account = null;
 
             try
             {
                 folder = explorer.CurrentFolder;
-                store1 = folder.Store;
+                folder_store = folder.Store;
                 // The current folder's store is matched against each account's delivery store, so
                 // folders in stores that belong to no account give null.
-                if (store1 != null && Accounts.GetAccountForStore(session, store1, ref store2, ref target_account))
+                if (folder_store != null && Accounts.GetAccountForStore(session, folder_store, ref account_store, ref target_account))
                 {
                     // On a match, the account and its store come back through the ref parameters
                     // and are released below along with the folder objects.
@@ -82,13 +82,13 @@ namespace RennoVel
                 {
                     if (Marshal.IsComObject(target_account)) Marshal.ReleaseComObject(target_account);
                 }
-                if (store2 != null)
+                if (account_store != null)
                 {
-                    if (Marshal.IsComObject(store2)) Marshal.ReleaseComObject(store2);
+                    if (Marshal.IsComObject(account_store)) Marshal.ReleaseComObject(account_store);
                 }
-                if (store1 != null)
+                if (folder_store != null)
                 {
-                    if (Marshal.IsComObject(store1)) Marshal.ReleaseComObject(store1);
+                    if (Marshal.IsComObject(folder_store)) Marshal.ReleaseComObject(folder_store);
                 }
                 if (folder != null)
                 {

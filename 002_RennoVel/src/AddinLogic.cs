@@ -134,8 +134,8 @@ namespace RennoVel
         {
             try
             {
-                var fine_name = this.AppDataPath + Path.DirectorySeparatorChar + "addin.local";
-                this.addinLocalSettings = new AddinLocalSettings<AddinLocalSetting>(fine_name);
+                var file_name = this.AppDataPath + Path.DirectorySeparatorChar + "addin.local";
+                this.addinLocalSettings = new AddinLocalSettings<AddinLocalSetting>(file_name);
                 LocalLog?.WriteLine("setAddinLocalSettings : finished");
             }
             catch (Exception ex)

@@ -287,8 +287,8 @@ namespace RennoVel
             // _DisplayName as a side effect.
             if (_DisplayName == null)
             {
-                string d = null;
-                _DisplayName = ItemInterface.BuildDisplayName(Name, Mail, ref d);
+                string name_part = null;
+                _DisplayName = ItemInterface.BuildDisplayName(Name, Mail, ref name_part);
             }
 
             return _DisplayName;
@@ -331,8 +331,8 @@ namespace RennoVel
                         if (!Globals.IsValidMailAddress(_Mail))
                         {
                             var name = AddressEntry.Name;
-                            string mail = "", nn = "";
-                            Globals.getNameAndAddr(name, ref mail, ref nn);
+                            string mail = "", parsed_name = "";
+                            Globals.getNameAndAddr(name, ref mail, ref parsed_name);
                             if (Globals.IsValidMailAddress(mail)) _Mail = mail;
                         }
                     }

@@ -3,7 +3,7 @@ using System;
 using System.Windows.Forms;
 using Microsoft.Office.Interop.Outlook;
 using MessageBox = System.Windows.Forms.MessageBox;
-using Office = Microsoft.Office.Interop.Outlook;
+using Outlook = Microsoft.Office.Interop.Outlook;
 
 namespace RennoVel
 {
@@ -13,9 +13,9 @@ namespace RennoVel
         protected SscLogger Logger;
         public ItemAccessor CurrentItem { get; private set; }
 
-        private Office.Inspector Inspector;
+        private Outlook.Inspector Inspector;
 
-        public InspectorCurrentItem(AddinLogic logic, Office.Inspector inspector = null)
+        public InspectorCurrentItem(AddinLogic logic, Outlook.Inspector inspector = null)
         {
             this.Logic = logic;
             this.Logger = logic.Logger;

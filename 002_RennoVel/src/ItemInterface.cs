@@ -799,7 +799,7 @@ namespace RennoVel
             Outlook.PropertyAccessor propertyAccessor = null;
             // Custom headers are stored under Globals.SchemaAppendixHeader followed by the header
             // name, so the same prefix must be used when loading and when saving.
-            string hedder = Globals.SchemaAppendixHeader + header;
+            string schemaName = Globals.SchemaAppendixHeader + header;
             try
             {
                 propertyAccessor = getPropertyAccessor();
@@ -809,7 +809,7 @@ namespace RennoVel
                     {
                         // GetProperty throws when the property has never been set. The inner catch
                         // turns that case into a null result without logging an error.
-                        string buff = propertyAccessor.GetProperty(hedder) as string;
+                        string buff = propertyAccessor.GetProperty(schemaName) as string;
                         if (buff != null)
                         {
                             // The value is copied before the accessor is released in the finally
@@ -850,7 +850,7 @@ namespace RennoVel
             Outlook.PropertyAccessor propertyAccessor = null;
             // This uses the same prefix as LoadExtraHeader, so a value saved here can be read back
             // under the same header name.
-            string hedder = Globals.SchemaAppendixHeader + header;
+            string schemaName = Globals.SchemaAppendixHeader + header;
             try
             {
                 propertyAccessor = getPropertyAccessor();
@@ -858,7 +858,7 @@ namespace RennoVel
                 {
                     // SetProperty changes the item in memory only. The value is kept after a later
                     // Save, and any failure here is silently dropped.
-                    propertyAccessor.SetProperty(hedder, value);
+                    propertyAccessor.SetProperty(schemaName, value);
                 }
             }
             catch
@@ -932,14 +932,14 @@ namespace RennoVel
                 {
                     foreach (Outlook.Inspector inspector in inspectors)
                     {
-                        Object obj = null;
+                        Object currentItem = null;
                         try
                         {
-                            obj = inspector.CurrentItem;
+                            currentItem = inspector.CurrentItem;
                             // This is a reference comparison between runtime callable wrappers. It
                             // finds the inspector whose CurrentItem comes back as the same wrapper
                             // object held in OutlookItem.
-                            if (obj == OutlookItem)
+                            if (currentItem == OutlookItem)
                             {
                                 retval = inspector;
                                 break;
@@ -949,9 +949,9 @@ namespace RennoVel
                         {
                             // CurrentItem is released even on a match. Only the inspector itself
                             // is returned, and it is not released here.
-                            if (obj != null)
+                            if (currentItem != null)
                             {
-                                Logic.ReleaseComObject(obj);
+                                Logic.ReleaseComObject(currentItem);
                             }
                         }
                     }
@@ -1086,17 +1086,17 @@ namespace RennoVel
         {
             // The return value is true when at least one recipient of the requested type was a
             // distribution list. Null recipients returns false with the list and counts unchanged.
-            bool AsGrp = false;
+            bool hasGroup = false;
             if (recipients == null)
             {
-                return AsGrp;
+                return hasGroup;
             }
             string msg_log = "";
             try
             {
                 foreach (Outlook.Recipient recipient in recipients)
                 {
-                    Outlook.AddressEntry addrs = null;
+                    Outlook.AddressEntry addressEntry = null;
                     Outlook.AddressEntries members = null;
                     try
                     {
@@ -1116,15 +1116,15 @@ namespace RennoVel
                         {
                             continue;
                         }
-                        string addrr = recipient.Address;
+                        string address = recipient.Address;
                         try
                         {
                             // For plain addresses, reading Members can throw. The catch treats
                             // that case the same as "not a group".
-                            addrs = recipient.AddressEntry;
-                            if (addrs != null)
+                            addressEntry = recipient.AddressEntry;
+                            if (addressEntry != null)
                             {
-                                members = addrs.Members;
+                                members = addressEntry.Members;
                             }
                         }
                         catch
@@ -1136,7 +1136,7 @@ namespace RennoVel
                         // and the method's return value records that at least one group was seen.
                         if (members != null) // グループの場合
                         {
-                            AsGrp = true;
+                            hasGroup = true;
                             recursiveRecipients(members, ref list, ref insiders, ref outsiders, groupDomains, ref outsideDomains);
                         }
                         else
@@ -1147,7 +1147,7 @@ namespace RennoVel
                             // The raw Address string and the AddressEntry are passed along with
                             // the SMTP address and name. MailAddressDetail may add to
                             // outsideDomains through the ref parameter.
-                            MailAddressDetail addr = new MailAddressDetail(Logic, mail, name, addrr, addrs, groupDomains, ref outsideDomains, true);
+                            MailAddressDetail addr = new MailAddressDetail(Logic, mail, name, address, addressEntry, groupDomains, ref outsideDomains, true);
                             list.Add(addr);
                             // insiders and outsiders are only incremented, never reset, so callers
                             // can total several recipient types across calls. Start them at zero
@@ -1174,9 +1174,9 @@ namespace RennoVel
                         {
                             Logic.ReleaseComObject(members);
                         }
-                        if (addrs != null)
+                        if (addressEntry != null)
                         {
-                            Logic.ReleaseComObject(addrs);
+                            Logic.ReleaseComObject(addressEntry);
                         }
                         // Each recipient is released once it has been processed. A caller must not
                         // hold on to items it enumerated from the same Recipients collection and
@@ -1193,7 +1193,7 @@ namespace RennoVel
             {
                 Logic.ErrorLog("failed function analyzeRecipients :" + e.Message);
             }
-            return AsGrp;
+            return hasGroup;
         } // analyzeRecipients
         /// <summary>
         /// 受信者リスト再帰チェック
@@ -1217,20 +1217,20 @@ namespace RennoVel
                 // recurse without limit, because no set of visited entries is kept.
                 foreach (Outlook.AddressEntry outlookAddressEntry in members)
                 {
-                    Outlook.AddressEntries members2 = null;
+                    Outlook.AddressEntries nestedMembers = null;
                     try
                     {
                         try
                         {
-                            members2 = outlookAddressEntry.Members;
+                            nestedMembers = outlookAddressEntry.Members;
                         }
                         catch
                         {
-                            members2 = null;
+                            nestedMembers = null;
                         }
-                        if (members2 != null)
+                        if (nestedMembers != null)
                         {
-                            recursiveRecipients(members2, ref list, ref insiders, ref outsiders, groupDomains, ref outsideDomains);
+                            recursiveRecipients(nestedMembers, ref list, ref insiders, ref outsiders, groupDomains, ref outsideDomains);
                         }
                         else
                         {
@@ -1253,9 +1253,9 @@ namespace RennoVel
                     }
                     finally
                     {
-                        if (members2 != null)
+                        if (nestedMembers != null)
                         {
-                            Logic.ReleaseComObject(members2);
+                            Logic.ReleaseComObject(nestedMembers);
                         }
                         // Every member entry is released after processing, including ones that led
                         // to recursion.
@@ -1276,17 +1276,17 @@ namespace RennoVel
         /// <param name="name">mailsのレシピエントと同じだけ、上書きされる。与える前は空白文字列でも良い</param>
         public void GetMailAndNameFromRecipients(Outlook.Recipient recip, ref string mail, ref string name)
         {
-            Outlook.PropertyAccessor accessibility = null;
+            Outlook.PropertyAccessor propertyAccessor = null;
             try
             {
                 if (recip != null)
                 {
-                    accessibility = recip.PropertyAccessor;
-                    if (accessibility != null)
+                    propertyAccessor = recip.PropertyAccessor;
+                    if (propertyAccessor != null)
                     {
                         // The SMTP address is read through PR_SMTP_ADDRESS instead of
                         // Recipient.Address. Address can hold a non-SMTP form for directory users.
-                        mail = accessibility.GetProperty(Globals.PR_SMTP_ADDRESS).ToString();
+                        mail = propertyAccessor.GetProperty(Globals.PR_SMTP_ADDRESS).ToString();
                         name = recip.Name;
                     }
                 }
@@ -1300,9 +1300,9 @@ namespace RennoVel
             }
             finally
             {
-                if (accessibility != null)
+                if (propertyAccessor != null)
                 {
-                    Logic.ReleaseComObject(accessibility);
+                    Logic.ReleaseComObject(propertyAccessor);
                 }
             }
         } // GetMailAndNameFromRecipients
@@ -1545,7 +1545,7 @@ namespace RennoVel
         /// <returns>メールアドレスリスト</returns>
         public List<MailAddressDetail> setRecipient(Outlook.Recipients recipients, List<MailAddressDetail> list, int recpType)
         {
-            List<MailAddressDetail> failed = new List<MailAddressDetail>();
+            List<MailAddressDetail> added = new List<MailAddressDetail>();
             try
             {
                 // A null list adds nothing and returns an empty list.
@@ -1567,7 +1567,7 @@ namespace RennoVel
                         }
                         // Every entry in the list is appended to the returned list, whether or not
                         // Add succeeded.
-                        failed.Add(addr);
+                        added.Add(addr);
                     }
                 }
             }
@@ -1575,7 +1575,7 @@ namespace RennoVel
             {
                 Logic.ErrorLog("failed function setRecipient :" + e.Message);
             }
-            return failed;
+            return added;
         } // setRecipient
         /// <summary>
         /// 全員に返信

@@ -1441,15 +1441,15 @@ namespace RennoVel
                     _UnRead = false;
                 }
             }
-            bool _read = false;
+            bool unread = false;
             try
             {
-                _read = _UnRead.Value;
+                unread = _UnRead.Value;
             } catch
             {
-                _read = false;
+                unread = false;
             }
-            return _read;
+            return unread;
         }
         private void setUnRead(bool value)
         {
@@ -1536,25 +1536,25 @@ namespace RennoVel
                 recipients = getRecipients();
                 if (recipients != null)
                 {
-                    int exchange_count = 0;
-                    int gsuite_count = 0;
+                    int insiders = 0;
+                    int outsiders = 0;
                     //アドレスの選択肢を設定
-                    List<string> config_groups = new List<string>();
+                    List<string> outside_domains = new List<string>();
 
                     if (to)
                     {
                         // The type numbers 1, 2 and 3 select To, Cc and Bcc. The counters and
-                        // config_groups are shared across the three calls and are dropped when
+                        // outside_domains are shared across the three calls and are dropped when
                         // this method ends.
-                        analyzeRecipients(recipients, 1, ref this._ToList, ref exchange_count, ref gsuite_count, this.Groups, ref config_groups);
+                        analyzeRecipients(recipients, 1, ref this._ToList, ref insiders, ref outsiders, this.Groups, ref outside_domains);
                     }
                     if (cc)
                     {
-                        analyzeRecipients(recipients, 2, ref this._CcList, ref exchange_count, ref gsuite_count, this.Groups, ref config_groups);
+                        analyzeRecipients(recipients, 2, ref this._CcList, ref insiders, ref outsiders, this.Groups, ref outside_domains);
                     }
                     if (bcc)
                     {
-                        analyzeRecipients(recipients, 3, ref this._BccList, ref exchange_count, ref gsuite_count, this.Groups, ref config_groups);
+                        analyzeRecipients(recipients, 3, ref this._BccList, ref insiders, ref outsiders, this.Groups, ref outside_domains);
                     }
                 }
             }
@@ -1693,12 +1693,12 @@ namespace RennoVel
                 recipients = getRecipients();
                 if (recipients != null)
                 {
-                    int exchange_count = 0;
-                    int gsuite_count = 0;
+                    int insiders = 0;
+                    int outsiders = 0;
                     //アドレスの選択肢を設定
-                    List<string> config_groups = new List<string>();
+                    List<string> outside_domains = new List<string>();
 
-                    analyzeRecipients(recipients, type, ref results, ref exchange_count, ref gsuite_count, null, ref config_groups);
+                    analyzeRecipients(recipients, type, ref results, ref insiders, ref outsiders, null, ref outside_domains);
                 }
             }
             catch (Exception e)

@@ -316,7 +316,7 @@ namespace RennoVel
             Recipient recipient = null;
             Recipient resolvedRecipient = null;
             AddressEntry resolvedEntry = null;
-            string text = null;
+            string lookupName = null;
             string resolvedMail = null;
             string resolvedName = null;
             try
@@ -327,22 +327,22 @@ namespace RennoVel
                     // The transmittable display name is preferred because it is the text handed to
                     // Resolve below. An empty value, or a read that throws, falls back to the
                     // entry's Name.
-                    text = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryTransmittableDisplayName);
-                    if (string.IsNullOrEmpty(text))
+                    lookupName = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryTransmittableDisplayName);
+                    if (string.IsNullOrEmpty(lookupName))
                     {
-                        text = addrEntry.Name;
+                        lookupName = addrEntry.Name;
                     }
                 }
                 catch
                 {
-                    text = addrEntry.Name;
+                    lookupName = addrEntry.Name;
                 }
                 try
                 {
                     // A session recipient is resolved without creating an item. Its raw address
                     // and name are kept as resolvedMail and resolvedName and are used later only
                     // if the mail-item path also fails.
-                    resolvedRecipient = addrEntry.Application.Session.CreateRecipient(text);
+                    resolvedRecipient = addrEntry.Application.Session.CreateRecipient(lookupName);
                     if (resolvedRecipient != null)
                     {
                         resolvedRecipient.Resolve();
@@ -404,7 +404,7 @@ namespace RennoVel
                 // resolved the way a typed address would be. The item and its recipient are
                 // released in the finally block.
                 mailItem = (MailItem)addrEntry.Application.CreateItem(OlItemType.olMailItem);
-                recipient = mailItem.Recipients.Add(text);
+                recipient = mailItem.Recipients.Add(lookupName);
                 recipient.Resolve();
                 mail = recipient.Address;
                 if (result = Globals.IsValidMailAddress(mail))
@@ -434,21 +434,21 @@ namespace RennoVel
                 if (propertyAccessor != null)
                 {
                     string displayname = (string)propertyAccessor.GetProperty(Globals.SchemaAddrEntryOriginalDisplayName);
-                    string s = null;
+                    string candidate = null;
                     // getNameAndAddr reuses resolvedMail and resolvedName as output slots, so
                     // their earlier values may be overwritten here. When parsing fails, the raw
                     // display name is tested as an address instead.
                     if (Globals.getNameAndAddr(displayname, ref resolvedMail, ref resolvedName))
                     {
-                        s = resolvedMail;
+                        candidate = resolvedMail;
                     }
                     else
                     {
-                        s = displayname;
+                        candidate = displayname;
                     }
-                    if (Globals.IsValidMailAddress(s))
+                    if (Globals.IsValidMailAddress(candidate))
                     {
-                        mail = s;
+                        mail = candidate;
                     }
                 }
                 // mail still holds the last accessor value unless the display-name step replaced
@@ -595,13 +595,11 @@ namespace RennoVel
             // GetExchangeUser call sits outside the try, so an exception from it is not covered by
             // the release in the finally block.
             object exchangeUser = entry.GetType().InvokeMember("GetExchangeUser", BindingFlags.InvokeMethod, null, entry, new object[0]);
-            string result;
             try
             {
                 if (exchangeUser != null)
                 {
-                    result = exchangeUser.GetType().InvokeMember("PrimarySmtpAddress", BindingFlags.GetProperty, null, exchangeUser, new object[0]).ToString();
-                    return result;
+                    return exchangeUser.GetType().InvokeMember("PrimarySmtpAddress", BindingFlags.GetProperty, null, exchangeUser, new object[0]).ToString();
                 }
             }
             finally
@@ -612,8 +610,7 @@ namespace RennoVel
                 }
             }
             // A non-Exchange entry gives an empty string rather than null.
-            result = string.Empty;
-            return result;
+            return string.Empty;
         }
 
         /// <summary>
@@ -630,57 +627,57 @@ namespace RennoVel
                 // The count goes up before dumping, so a dump that throws part way still uses up
                 // the allowance.
                 this.FullDumpCount++;
-                PropertyAccessor propertyAccessor = null;
-                ContactItem contactItem = null;
-                PropertyAccessor propertyAccessor2 = null;
+                PropertyAccessor entryAccessor = null;
+                ContactItem entryContact = null;
+                PropertyAccessor contactAccessor = null;
                 ExchangeUser exchangeUser = null;
-                PropertyAccessor propertyAccessor3 = null;
-                ContactItem contactItem2 = null;
-                PropertyAccessor propertyAccessor4 = null;
+                PropertyAccessor exchangeUserAccessor = null;
+                ContactItem exchangeUserContact = null;
+                PropertyAccessor exchangeUserContactAccessor = null;
                 try
                 {
                     this.log("========================================== full property dump ==");
 
-                    propertyAccessor = addrEntry.PropertyAccessor;
-                    if (propertyAccessor != null)
+                    entryAccessor = addrEntry.PropertyAccessor;
+                    if (entryAccessor != null)
                     {
                         this.log("========================================== AddressEntry ==");
 
-                        Globals.DumpOutlookProperty(propertyAccessor, this.Logic.Logger);
+                        Globals.DumpOutlookProperty(entryAccessor, this.Logic.Logger);
                     }
                     // The order is the entry, then its contact, then the Exchange user, then the
                     // Exchange user's contact. An exception stops the remaining sections, but the
                     // finally block still releases whatever was acquired.
-                    contactItem = addrEntry.GetContact();
-                    if (contactItem != null)
+                    entryContact = addrEntry.GetContact();
+                    if (entryContact != null)
                     {
-                        propertyAccessor2 = contactItem.PropertyAccessor;
-                        if (propertyAccessor2 != null)
+                        contactAccessor = entryContact.PropertyAccessor;
+                        if (contactAccessor != null)
                         {
                             this.log("========================================== ContactItem ==");
 
-                            Globals.DumpOutlookProperty(propertyAccessor2, this.Logic.Logger);
+                            Globals.DumpOutlookProperty(contactAccessor, this.Logic.Logger);
                         }
                     }
                     exchangeUser = addrEntry.GetExchangeUser();
                     if (exchangeUser != null)
                     {
-                        propertyAccessor3 = exchangeUser.PropertyAccessor;
-                        if (propertyAccessor3 != null)
+                        exchangeUserAccessor = exchangeUser.PropertyAccessor;
+                        if (exchangeUserAccessor != null)
                         {
                             this.log("========================================== ExchangeUser ==");
 
-                            Globals.DumpOutlookProperty(propertyAccessor3, this.Logic.Logger);
+                            Globals.DumpOutlookProperty(exchangeUserAccessor, this.Logic.Logger);
                         }
-                        contactItem2 = exchangeUser.GetContact();
-                        if (contactItem2 != null)
+                        exchangeUserContact = exchangeUser.GetContact();
+                        if (exchangeUserContact != null)
                         {
-                            propertyAccessor4 = contactItem2.PropertyAccessor;
-                            if (propertyAccessor4 != null)
+                            exchangeUserContactAccessor = exchangeUserContact.PropertyAccessor;
+                            if (exchangeUserContactAccessor != null)
                             {
                                 this.log("========================================== ExchangeUser::ContactItem ==");
 
-                                Globals.DumpOutlookProperty(propertyAccessor4, this.Logic.Logger);
+                                Globals.DumpOutlookProperty(exchangeUserContactAccessor, this.Logic.Logger);
                             }
                         }
                     }
@@ -689,33 +686,33 @@ namespace RennoVel
                 {
                     // Objects are released in the reverse order of acquisition, and every one is
                     // checked for null because an exception may stop acquisition at any point.
-                    if (propertyAccessor4 != null)
+                    if (exchangeUserContactAccessor != null)
                     {
-                        this.Logic.ReleaseComObject(propertyAccessor4);
+                        this.Logic.ReleaseComObject(exchangeUserContactAccessor);
                     }
-                    if (contactItem2 != null)
+                    if (exchangeUserContact != null)
                     {
-                        this.Logic.ReleaseComObject(contactItem2);
+                        this.Logic.ReleaseComObject(exchangeUserContact);
                     }
-                    if (propertyAccessor3 != null)
+                    if (exchangeUserAccessor != null)
                     {
-                        this.Logic.ReleaseComObject(propertyAccessor3);
+                        this.Logic.ReleaseComObject(exchangeUserAccessor);
                     }
                     if (exchangeUser != null)
                     {
                         this.Logic.ReleaseComObject(exchangeUser);
                     }
-                    if (propertyAccessor2 != null)
+                    if (contactAccessor != null)
                     {
-                        this.Logic.ReleaseComObject(propertyAccessor2);
+                        this.Logic.ReleaseComObject(contactAccessor);
                     }
-                    if (contactItem != null)
+                    if (entryContact != null)
                     {
-                        this.Logic.ReleaseComObject(contactItem);
+                        this.Logic.ReleaseComObject(entryContact);
                     }
-                    if (propertyAccessor != null)
+                    if (entryAccessor != null)
                     {
-                        this.Logic.ReleaseComObject(propertyAccessor);
+                        this.Logic.ReleaseComObject(entryAccessor);
                     }
                 }
 
@@ -1323,12 +1320,12 @@ namespace RennoVel
             bool result = false;
             if (groupDomains != null)
             {
-                foreach (string text in groupDomains)
+                foreach (string groupDomain in groupDomains)
                 {
                     // mail_domain must be non-null. The constructor guarantees this by checking
                     // for empty first.
-                    if (text.Length > 0 && (string.Equals(mail_domain, text, StringComparison.OrdinalIgnoreCase)
-                        || mail_domain.EndsWith("." + text, StringComparison.OrdinalIgnoreCase)))
+                    if (groupDomain.Length > 0 && (string.Equals(mail_domain, groupDomain, StringComparison.OrdinalIgnoreCase)
+                        || mail_domain.EndsWith("." + groupDomain, StringComparison.OrdinalIgnoreCase)))
                     {
                         result = true;
                         break;
@@ -1344,16 +1341,16 @@ namespace RennoVel
         /// </summary>
         private void appendOutsideDomain(string mail_domain, ref List<string> outsideDomainList)
         {
-            bool result = false;
+            bool found = false;
             foreach (string domain in outsideDomainList)
             {
                 if (domain == mail_domain)
                 {
-                    result = true;
+                    found = true;
                     break;
                 }
             }
-            if (!result)
+            if (!found)
             {
                 outsideDomainList.Add(mail_domain);
             }

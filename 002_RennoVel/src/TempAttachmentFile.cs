@@ -19,11 +19,11 @@ namespace RennoVel
 
             Subst = new SubstituteDrive(logic.AppWorkPath);
             string path = Subst.substituteDrive();
-            string tree_path = attachment.FileName;
+            string attachment_name = attachment.FileName;
 
             try
             {
-                string file_name = Path.GetFileName(tree_path);
+                string file_name = Path.GetFileName(attachment_name);
                 // The separator is appended before GetFullPath so base_dir names the directory
                 // itself; the check below then compares against it with a trailing separator.
                 string base_dir = Path.GetFullPath(path + Path.DirectorySeparatorChar);
@@ -38,7 +38,7 @@ namespace RennoVel
                     || full_path.StartsWith(base_dir, StringComparison.OrdinalIgnoreCase) == false
                     || full_path.Length <= base_dir.Length)
                 {
-                    throw new IOException("Invalid attachment file name : " + tree_path);
+                    throw new IOException("Invalid attachment file name : " + attachment_name);
                 }
                 TemporaryFile = full_path;
                 attachment.SaveAsFile(TemporaryFile);

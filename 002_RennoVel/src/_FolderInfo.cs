@@ -63,8 +63,8 @@ namespace RennoVel {
 
 		override public bool Equals(object target) {
 			if (target != null) {
-				var target_folder_id = (target as _FolderInfo);
-				if (target_folder_id != null) return this.Id == target_folder_id.Id;
+				var target_folder = target as _FolderInfo;
+				if (target_folder != null) return this.Id == target_folder.Id;
 			}
 			return false;
 		}

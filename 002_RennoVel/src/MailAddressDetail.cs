@@ -728,502 +728,502 @@ namespace RennoVel
         private void dumpContact(ContactItem contact)
         {
             string text = null;
-            this.@Logic.Logger.put(string.Format("--------contact data dump : Name={0}, Mail={1}", this.Name, this.Mail), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+            this.Logic.Logger.put(string.Format("--------contact data dump : Name={0}, Mail={1}", this.Name, this.Mail), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             if (!string.IsNullOrEmpty(text = contact.Account))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Account))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Account", contact.Account), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.AssistantName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantName", contact.AssistantName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantName", contact.AssistantName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.AssistantTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantTelephoneNumber", contact.AssistantTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "AssistantTelephoneNumber", contact.AssistantTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BillingInformation))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BillingInformation", contact.BillingInformation), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BillingInformation", contact.BillingInformation), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Body))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Body", contact.Body), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Body", contact.Body), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Business2TelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Business2TelephoneNumber", contact.Business2TelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Business2TelephoneNumber", contact.Business2TelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddress", contact.BusinessAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddress", contact.BusinessAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressCity))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCity", contact.BusinessAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCity", contact.BusinessAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressCountry))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCountry", contact.BusinessAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressCountry", contact.BusinessAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressPostalCode))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostalCode", contact.BusinessAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostalCode", contact.BusinessAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressPostOfficeBox))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostOfficeBox", contact.BusinessAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressPostOfficeBox", contact.BusinessAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressState))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressState", contact.BusinessAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressState", contact.BusinessAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessAddressStreet))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressStreet", contact.BusinessAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessAddressStreet", contact.BusinessAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessFaxNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessFaxNumber", contact.BusinessFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessFaxNumber", contact.BusinessFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessHomePage))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessHomePage", contact.BusinessHomePage), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessHomePage", contact.BusinessHomePage), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.BusinessTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessTelephoneNumber", contact.BusinessTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "BusinessTelephoneNumber", contact.BusinessTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CallbackTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CallbackTelephoneNumber", contact.CallbackTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CallbackTelephoneNumber", contact.CallbackTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CarTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CarTelephoneNumber", contact.CarTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CarTelephoneNumber", contact.CarTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Categories))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Categories", contact.Categories), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Categories", contact.Categories), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Children))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Children", contact.Children), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Children", contact.Children), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Companies))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Companies", contact.Companies), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Companies", contact.Companies), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CompanyAndFullName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyAndFullName", contact.CompanyAndFullName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyAndFullName", contact.CompanyAndFullName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CompanyLastFirstNoSpace))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstNoSpace", contact.CompanyLastFirstNoSpace), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstNoSpace", contact.CompanyLastFirstNoSpace), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CompanyLastFirstSpaceOnly))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstSpaceOnly", contact.CompanyLastFirstSpaceOnly), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyLastFirstSpaceOnly", contact.CompanyLastFirstSpaceOnly), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CompanyMainTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyMainTelephoneNumber", contact.CompanyMainTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyMainTelephoneNumber", contact.CompanyMainTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CompanyName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyName", contact.CompanyName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CompanyName", contact.CompanyName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ComputerNetworkName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ComputerNetworkName", contact.ComputerNetworkName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ComputerNetworkName", contact.ComputerNetworkName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ConversationID))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationID", contact.ConversationID), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationID", contact.ConversationID), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ConversationIndex))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationIndex", contact.ConversationIndex), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationIndex", contact.ConversationIndex), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ConversationTopic))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationTopic", contact.ConversationTopic), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ConversationTopic", contact.ConversationTopic), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.CustomerID))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "CustomerID", contact.CustomerID), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "CustomerID", contact.CustomerID), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Department))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Department", contact.Department), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Department", contact.Department), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email1Address))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1Address", contact.Email1Address), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1Address", contact.Email1Address), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email1AddressType))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1AddressType", contact.Email1AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1AddressType", contact.Email1AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email1DisplayName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1DisplayName", contact.Email1DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email1DisplayName", contact.Email1DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email2Address))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2Address", contact.Email2Address), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2Address", contact.Email2Address), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email2AddressType))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2AddressType", contact.Email2AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2AddressType", contact.Email2AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email2DisplayName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2DisplayName", contact.Email2DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email2DisplayName", contact.Email2DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email3Address))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3Address", contact.Email3Address), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3Address", contact.Email3Address), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email3AddressType))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3AddressType", contact.Email3AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3AddressType", contact.Email3AddressType), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Email3DisplayName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3DisplayName", contact.Email3DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Email3DisplayName", contact.Email3DisplayName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.EntryID))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "EntryID", contact.EntryID), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "EntryID", contact.EntryID), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.FileAs))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FileAs", contact.FileAs), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "FileAs", contact.FileAs), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.FirstName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FirstName", contact.FirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "FirstName", contact.FirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.FTPSite))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FTPSite", contact.FTPSite), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "FTPSite", contact.FTPSite), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.FullName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FullName", contact.FullName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "FullName", contact.FullName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.FullNameAndCompany))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "FullNameAndCompany", contact.FullNameAndCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "FullNameAndCompany", contact.FullNameAndCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.GovernmentIDNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "GovernmentIDNumber", contact.GovernmentIDNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "GovernmentIDNumber", contact.GovernmentIDNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Hobby))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Hobby", contact.Hobby), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Hobby", contact.Hobby), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Home2TelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Home2TelephoneNumber", contact.Home2TelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Home2TelephoneNumber", contact.Home2TelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddress", contact.HomeAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddress", contact.HomeAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressCity))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCity", contact.HomeAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCity", contact.HomeAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressCountry))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCountry", contact.HomeAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressCountry", contact.HomeAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressPostalCode))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostalCode", contact.HomeAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostalCode", contact.HomeAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressPostOfficeBox))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostOfficeBox", contact.HomeAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressPostOfficeBox", contact.HomeAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressState))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressState", contact.HomeAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressState", contact.HomeAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeAddressStreet))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressStreet", contact.HomeAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeAddressStreet", contact.HomeAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeFaxNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeFaxNumber", contact.HomeFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeFaxNumber", contact.HomeFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.HomeTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeTelephoneNumber", contact.HomeTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "HomeTelephoneNumber", contact.HomeTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.IMAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "IMAddress", contact.IMAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "IMAddress", contact.IMAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Initials))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Initials", contact.Initials), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Initials", contact.Initials), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.InternetFreeBusyAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "InternetFreeBusyAddress", contact.InternetFreeBusyAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "InternetFreeBusyAddress", contact.InternetFreeBusyAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ISDNNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ISDNNumber", contact.ISDNNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ISDNNumber", contact.ISDNNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.JobTitle))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "JobTitle", contact.JobTitle), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "JobTitle", contact.JobTitle), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Language))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Language", contact.Language), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Language", contact.Language), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstAndSuffix))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstAndSuffix", contact.LastFirstAndSuffix), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstAndSuffix", contact.LastFirstAndSuffix), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpace))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpace", contact.LastFirstNoSpace), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpace", contact.LastFirstNoSpace), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpaceAndSuffix))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceAndSuffix", contact.LastFirstNoSpaceAndSuffix), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceAndSuffix", contact.LastFirstNoSpaceAndSuffix), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstNoSpaceCompany))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceCompany", contact.LastFirstNoSpaceCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstNoSpaceCompany", contact.LastFirstNoSpaceCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstSpaceOnly))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnly", contact.LastFirstSpaceOnly), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnly", contact.LastFirstSpaceOnly), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastFirstSpaceOnlyCompany))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnlyCompany", contact.LastFirstSpaceOnlyCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastFirstSpaceOnlyCompany", contact.LastFirstSpaceOnlyCompany), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastName", contact.LastName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastName", contact.LastName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.LastNameAndFirstName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "LastNameAndFirstName", contact.LastNameAndFirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "LastNameAndFirstName", contact.LastNameAndFirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddress", contact.MailingAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddress", contact.MailingAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressCity))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCity", contact.MailingAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCity", contact.MailingAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressCountry))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCountry", contact.MailingAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressCountry", contact.MailingAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressPostalCode))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostalCode", contact.MailingAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostalCode", contact.MailingAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressPostOfficeBox))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostOfficeBox", contact.MailingAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressPostOfficeBox", contact.MailingAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressState))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressState", contact.MailingAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressState", contact.MailingAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MailingAddressStreet))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressStreet", contact.MailingAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MailingAddressStreet", contact.MailingAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ManagerName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ManagerName", contact.ManagerName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ManagerName", contact.ManagerName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MessageClass))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MessageClass", contact.MessageClass), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MessageClass", contact.MessageClass), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MiddleName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MiddleName", contact.MiddleName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MiddleName", contact.MiddleName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Mileage))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Mileage", contact.Mileage), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Mileage", contact.Mileage), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.MobileTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "MobileTelephoneNumber", contact.MobileTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "MobileTelephoneNumber", contact.MobileTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.NetMeetingAlias))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingAlias", contact.NetMeetingAlias), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingAlias", contact.NetMeetingAlias), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.NetMeetingServer))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingServer", contact.NetMeetingServer), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "NetMeetingServer", contact.NetMeetingServer), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.NickName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "NickName", contact.NickName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "NickName", contact.NickName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OfficeLocation))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OfficeLocation", contact.OfficeLocation), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OfficeLocation", contact.OfficeLocation), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OrganizationalIDNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OrganizationalIDNumber", contact.OrganizationalIDNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OrganizationalIDNumber", contact.OrganizationalIDNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddress))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddress", contact.OtherAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddress", contact.OtherAddress), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressCity))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCity", contact.OtherAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCity", contact.OtherAddressCity), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressCountry))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCountry", contact.OtherAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressCountry", contact.OtherAddressCountry), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressPostalCode))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostalCode", contact.OtherAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostalCode", contact.OtherAddressPostalCode), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressPostOfficeBox))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostOfficeBox", contact.OtherAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressPostOfficeBox", contact.OtherAddressPostOfficeBox), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressState))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressState", contact.OtherAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressState", contact.OtherAddressState), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherAddressStreet))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressStreet", contact.OtherAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherAddressStreet", contact.OtherAddressStreet), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherFaxNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherFaxNumber", contact.OtherFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherFaxNumber", contact.OtherFaxNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OtherTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherTelephoneNumber", contact.OtherTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OtherTelephoneNumber", contact.OtherTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.OutlookVersion))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "OutlookVersion", contact.OutlookVersion), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "OutlookVersion", contact.OutlookVersion), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.PagerNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PagerNumber", contact.PagerNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "PagerNumber", contact.PagerNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.PersonalHomePage))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PersonalHomePage", contact.PersonalHomePage), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "PersonalHomePage", contact.PersonalHomePage), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.PrimaryTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "PrimaryTelephoneNumber", contact.PrimaryTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "PrimaryTelephoneNumber", contact.PrimaryTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Profession))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Profession", contact.Profession), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Profession", contact.Profession), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.RadioTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "RadioTelephoneNumber", contact.RadioTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "RadioTelephoneNumber", contact.RadioTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ReferredBy))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ReferredBy", contact.ReferredBy), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ReferredBy", contact.ReferredBy), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.ReminderSoundFile))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "ReminderSoundFile", contact.ReminderSoundFile), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "ReminderSoundFile", contact.ReminderSoundFile), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Spouse))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Spouse", contact.Spouse), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Spouse", contact.Spouse), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Subject))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Subject", contact.Subject), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Subject", contact.Subject), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Suffix))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Suffix", contact.Suffix), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Suffix", contact.Suffix), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.TaskSubject))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TaskSubject", contact.TaskSubject), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "TaskSubject", contact.TaskSubject), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.TelexNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TelexNumber", contact.TelexNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "TelexNumber", contact.TelexNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.Title))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "Title", contact.Title), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "Title", contact.Title), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.TTYTDDTelephoneNumber))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "TTYTDDTelephoneNumber", contact.TTYTDDTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "TTYTDDTelephoneNumber", contact.TTYTDDTelephoneNumber), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.User1))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User1", contact.User1), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "User1", contact.User1), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.User2))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User2", contact.User2), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "User2", contact.User2), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.User3))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User3", contact.User3), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "User3", contact.User3), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.User4))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "User4", contact.User4), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "User4", contact.User4), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.UserCertificate))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "UserCertificate", contact.UserCertificate), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "UserCertificate", contact.UserCertificate), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.WebPage))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "WebPage", contact.WebPage), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "WebPage", contact.WebPage), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.YomiCompanyName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiCompanyName", contact.YomiCompanyName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiCompanyName", contact.YomiCompanyName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.YomiFirstName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiFirstName", contact.YomiFirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiFirstName", contact.YomiFirstName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             if (!string.IsNullOrEmpty(text = contact.YomiLastName))
             {
-                this.@Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiLastName", contact.YomiLastName), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(string.Format("contact.{0} ={1}", "YomiLastName", contact.YomiLastName), Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
             PropertyAccessor propertyAccessor = null;
             try
@@ -1251,7 +1251,7 @@ namespace RennoVel
                             text = propertyValue.ToString();
                             if (!string.IsNullOrEmpty(text))
                             {
-                                this.@Logic.Logger.put(string.Format("property.{0} = {1}", outlookPropertyTag.Name, text), Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                                this.Logic.Logger.put(string.Format("property.{0} = {1}", outlookPropertyTag.Name, text), Seal.Slogger.ELogLevel.ELOG_DEBUG);
                             }
                         }
                     }
@@ -1265,7 +1265,7 @@ namespace RennoVel
                 }
             }
             // The blank debug line separates this contact's dump from later log output.
-            this.@Logic.Logger.put("", Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+            this.Logic.Logger.put("", Seal.Slogger.ELogLevel.ELOG_DEBUG);
         }
 
         /// <summary>
@@ -1362,7 +1362,7 @@ namespace RennoVel
             {
                 // ELOG_DEBUG is the level these messages are written at. A null logger drops them
                 // silently.
-                this.Logic.Logger.put(msg, Seal.Slogger.ELogLevel.ELOG_DEBUG, "", "", 0);
+                this.Logic.Logger.put(msg, Seal.Slogger.ELogLevel.ELOG_DEBUG);
             }
         }
 

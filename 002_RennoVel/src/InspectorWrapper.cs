@@ -1,7 +1,6 @@
 using Microsoft.Office.Interop.Outlook;
 using System;
 
-#nullable disable
 namespace RennoVel
 {
   /// <summary>

@@ -2,7 +2,6 @@ using Microsoft.Office.Interop.Outlook;
 using System;
 using System.Collections.Generic;
 
-#nullable disable
 namespace RennoVel
 {
   public class InspectorsWrapper

@@ -1,4 +1,3 @@
-#nullable disable
 namespace RennoVel
 {
   public class ItemAccessor : ItemTypeAccessor

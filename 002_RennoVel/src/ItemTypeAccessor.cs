@@ -1,7 +1,6 @@
 using Microsoft.Office.Interop.Outlook;
 using Seal.Slogger;
 
-#nullable disable
 namespace RennoVel
 {
   public class ItemTypeAccessor

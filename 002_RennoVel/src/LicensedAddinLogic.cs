@@ -5,7 +5,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 
-#nullable disable
 namespace RennoVel
 {
   /// <summary>

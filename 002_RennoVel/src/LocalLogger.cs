@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 
-#nullable disable
 namespace RennoVel
 {
   public class LocalLogger

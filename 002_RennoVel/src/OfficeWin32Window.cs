@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-#nullable disable
 namespace RennoVel
 {
   public class OfficeWin32Window : System.Windows.Forms.IWin32Window

@@ -1310,17 +1310,17 @@ namespace RennoVel
                 try
                 {
                     attachments = getAttachments();
-                    foreach (Microsoft.Office.Interop.Outlook.Attachment Item in attachments)
+                    foreach (Microsoft.Office.Interop.Outlook.Attachment attachment in attachments)
                     {
                         try
                         {
-                            if (Item.Type == Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue)
+                            if (attachment.Type == Microsoft.Office.Interop.Outlook.OlAttachmentType.olByValue)
                             {
                                 AttachFileInfo attachFileInfo = new AttachFileInfo();
-                                attachFileInfo.DisplayName = Item.DisplayName;
-                                attachFileInfo.FileName = Item.FileName;
-                                attachFileInfo.Size = (ulong)Item.Size;
-                                attachFileInfo.AttachmentIndex = Item.Index;
+                                attachFileInfo.DisplayName = attachment.DisplayName;
+                                attachFileInfo.FileName = attachment.FileName;
+                                attachFileInfo.Size = (ulong)attachment.Size;
+                                attachFileInfo.AttachmentIndex = attachment.Index;
 
                                 _AttachFiles.Add(attachFileInfo);
                             }
@@ -1329,8 +1329,8 @@ namespace RennoVel
                         {
                             // Each Attachment returned by the enumerator is a COM object and is
                             // released in every pass, including passes that skip it.
-                            if (Item != null)
-                                this.Logic.ReleaseComObject(Item, false);
+                            if (attachment != null)
+                                this.Logic.ReleaseComObject(attachment, false);
                         }
                     }
                 }

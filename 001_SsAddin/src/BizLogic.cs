@@ -250,8 +250,8 @@ namespace SsAddin
 		{
 			try
 			{
-				string local_settings_path_= AppDataPath+Path.DirectorySeparatorChar + AddinFileNode + ".internal";
-				localSettings = new Settings.LocalSettings(local_settings_path_);
+				string local_settings_path = AppDataPath+Path.DirectorySeparatorChar + AddinFileNode + ".internal";
+				localSettings = new Settings.LocalSettings(local_settings_path);
 				localSettings.OnAfterWrite += onSettingsChanged;
 			}
 			catch (Exception e)
@@ -279,7 +279,7 @@ namespace SsAddin
 			{
 				if( radioButtons[i].Checked ) return i;
 			}
-			return (-1);
+			return -1;
 		}
 		public static void SetRadioGroup(List<RadioButton> radioButtons, int value)
 		{
@@ -401,7 +401,7 @@ namespace SsAddin
 		}
 		private bool IncludeTranslationFile(Assembly asm, uint lcid, string filename)
 		{
-			bool target = false;
+			bool included = false;
 			// Other LCIDs need no extra file and count as success.
 			if (lcid != 1041) return true;
 			try
@@ -424,12 +424,12 @@ namespace SsAddin
 								}
 								else
 								{
-									target = LanguageTranslator.Include(reader);
+									included = LanguageTranslator.Include(reader);
 								}
 							}
 							catch (Exception translateError)
 							{
-								target = false;
+								included = false;
 								ErrorLog("Ready to translation failed:" + translateError.Message);
 							}
 						}
@@ -439,10 +439,10 @@ namespace SsAddin
 			}
 			catch (Exception translateError)
 			{
-				target = false;
+				included = false;
 				ErrorLog("Excepted to include translation file :" + translateError.Message);
 			}
-			return target;
+			return included;
 		}
 
 
@@ -721,7 +721,7 @@ namespace SsAddin
 					{
 						if (mSelected is MailItem mitem)
 						{
-							int i = (-1);
+							int i = -1;
 							_FolderInfo trigger = null;
 							if (find_account_trigger(mitem, ref i, ref trigger))
 							{
@@ -788,22 +788,21 @@ namespace SsAddin
 		//
 		internal void yieldFilter()
 		{
-			bool daId = false;
-			Explorer eApp = CurrentExplorer.Explorer;
+			bool enabled = false;
+			Explorer explorer = CurrentExplorer.Explorer;
 			Selection mSelects = null;
 			try
 			{
-				mSelects = eApp.Selection;
+				mSelects = explorer.Selection;
 				if (mSelects != null && 0 < mSelects.Count)
 				{
 					// collecting selected items related account and trigger folder
-					daId = isEnableYieldFilter(mSelects);
-					if (daId)
+					enabled = isEnableYieldFilter(mSelects);
+					if (enabled)
 					{
 						Logic.Filter.YieldFilter worker = new Logic.Filter.YieldFilter(this, mSelects);
 						FormSyncExecuter work = new FormSyncExecuter(worker, tr("Filtering..."), tr("Processing yield filter"));
 						work.ShowDialog();
-						bool daks = worker.WorkerResult == EWorkerResult.SUCCESS;
 					}
 				}
 			}
@@ -814,7 +813,7 @@ namespace SsAddin
 			finally
 			{
 				if (mSelects != null) ReleaseComObject(mSelects);
-				if (!daId) MessageBox.Show(tr("Cannot filter this selecttion"), Title, MessageBoxButtons.OK);
+				if (!enabled) MessageBox.Show(tr("Cannot filter this selecttion"), Title, MessageBoxButtons.OK);
 			}
 		}
 		//
@@ -823,61 +822,61 @@ namespace SsAddin
 
 		internal void xrossFilter()
 		{
-			bool daId = false;
-			Folder eApp = null;
+			bool enabled = false;
+			Folder current_folder = null;
 			try
 			{
 				if (AccountsManager == null || AccountsManager.AccountList == null) return;
-				eApp = CurrentExplorer.Explorer.CurrentFolder as Folder;
-				if (eApp != null && eApp.DefaultItemType == OlItemType.olMailItem)
+				current_folder = CurrentExplorer.Explorer.CurrentFolder as Folder;
+				if (current_folder != null && current_folder.DefaultItemType == OlItemType.olMailItem)
 				{
 					for (int i = 0; i < AccountsManager.AccountList.Count; i++)
 					{
 						foreach (var rule in AccountsManager.AccountList[i].AccountRule.FilterRules.Keys)
 						{
-							if (rule.FolderPath == eApp.FolderPath)
+							if (rule.FolderPath == current_folder.FolderPath)
 							{
 								return;
 							}
 						}
 					}
-					daId = isEnableXrossFilter(eApp);
-					if (daId)
+					enabled = isEnableXrossFilter(current_folder);
+					if (enabled)
 					{
-						_FolderInfo folder = new _FolderInfo(eApp);
-						Folder appaApp = eApp;
+						_FolderInfo folder = new _FolderInfo(current_folder);
+						Folder root_folder = current_folder;
 						// The walk up reaches the store root. The account is then matched by
 						// DisplayName equal to that root's Name.
-						while (appaApp.Parent is Folder)
+						while (root_folder.Parent is Folder)
 						{
-							appaApp = appaApp.Parent;
+							root_folder = root_folder.Parent;
 						}
-						int ept = (-1);
+						int account_index = -1;
 						for (int j = 0; j < AccountsManager.AccountList.Count; j++)
 						{
-							if (AccountsManager.AccountList[j].DisplayName == appaApp.Name) { ept = j; break; }
+							if (AccountsManager.AccountList[j].DisplayName == root_folder.Name) { account_index = j; break; }
 						}
-						daId = (0 <= ept);
-						if (0 <= ept)
+						enabled = (0 <= account_index);
+						if (0 <= account_index)
 						{
-							Logic.Filter.AccountRuleInformation alist = AccountsManager.AccountList[ept];
-							alist.AccountRule.LazyLoad(Logger);
-							Forms.Filter.FormXrossFilter dapc = new Forms.Filter.FormXrossFilter(this, ept, folder);
-							if (dapc.ShowDialog() == DialogResult.OK)
+							Logic.Filter.AccountRuleInformation account_item = AccountsManager.AccountList[account_index];
+							account_item.AccountRule.LazyLoad(Logger);
+							Forms.Filter.FormXrossFilter xross_form = new Forms.Filter.FormXrossFilter(this, account_index, folder);
+							if (xross_form.ShowDialog() == DialogResult.OK)
 							{
 								_TargetFolder target_recv = null;
 								_TargetFolder target_sent = null;
 								string errmsg = null;
 								// Cross rules add a "From" condition on the inbox and a "To"
 								// condition on the outbox, both pointing at the chosen folder.
-								if (!insertXrossRule(alist, folder, dapc.RuleName, dapc.Disabled, dapc.Copy, dapc.Opened,
-									dapc.MatchType, dapc.MatchText, ref target_recv, ref target_sent, ref errmsg))
+								if (!insertXrossRule(account_item, folder, xross_form.RuleName, xross_form.Disabled, xross_form.Copy, xross_form.Opened,
+									xross_form.MatchType, xross_form.MatchText, ref target_recv, ref target_sent, ref errmsg))
 								{
 									MessageBox.Show(tr("Failed to insert new cross rule"), tr("Error"), MessageBoxButtons.OK);
 								}
 								else if (MessageBox.Show(tr("Do you want to execute new filter now ?"), tr("Confirm to execute"), MessageBoxButtons.YesNo, MessageBoxIcon.Question) == DialogResult.Yes)
 								{
-									if (!execute_xross_filter(alist, target_recv, target_sent, ref errmsg))
+									if (!execute_xross_filter(account_item, target_recv, target_sent, ref errmsg))
 									{
 										MessageBox.Show(tr("Failed to execute new cross rule"), tr("Error"), MessageBoxButtons.OK);
 									}
@@ -896,8 +895,8 @@ namespace SsAddin
 			}
 			finally
 			{
-				if (eApp != null) ReleaseComObject(eApp);
-				if (!daId) MessageBox.Show(tr("Cannot execute cross filter this folder"),
+				if (current_folder != null) ReleaseComObject(current_folder);
+				if (!enabled) MessageBox.Show(tr("Cannot execute cross filter this folder"),
 					Title, MessageBoxButtons.OK);
 			}
 		}
@@ -1074,7 +1073,7 @@ namespace SsAddin
 						ItemPropertyAccessor wrapper_item = null;
 						try
 						{
-							wrapper_item = CreateManagingAccessor(mail_item, false, false, false, false, false) as ItemPropertyAccessor;
+							wrapper_item = CreateManagingAccessor(mail_item, false, false, false, false, false);
 							int execCount = 0;
 							foreach (var target_folder in trigger_rule.TargetFolders)
 							{
@@ -1353,8 +1352,7 @@ namespace SsAddin
 								string[] target_keys = reg.GetGroupNames();
 								foreach (string key in target_keys)
 								{
-									string val = key_group[key].Value;
-									match_values[key] = val;
+									match_values[key] = key_group[key].Value;
 								}
 							}
 						}
@@ -1409,7 +1407,7 @@ namespace SsAddin
 		//
 		private bool string_offset_compare(string token, string text, bool ignoreCase, out int start, out int end)
 		{
-			end = (-1);
+			end = -1;
 			// Only the first occurrence is examined, so a later occurrence that would satisfy Same
 			// or Words is not considered.
 			start = token.IndexOf(text,
@@ -1496,10 +1494,10 @@ namespace SsAddin
 					// address.
 					if (0 < start)
 					{
-						char trigger = any_token[start - 1];
+						char neighbour = any_token[start - 1];
 						// Delimiters are space, parentheses and angle brackets, as in
 						// MAIL_DELIMITTER.
-						if (!MAIL_DELIMITTER.Contains<char>(trigger))
+						if (!MAIL_DELIMITTER.Contains<char>(neighbour))
 						{
 							string any_mail = any_token.Substring(start - 1, end - start + 1);
 							if (RennoVel.Globals.IsValidMailAddress(any_mail))
@@ -1510,8 +1508,8 @@ namespace SsAddin
 					}
 					if (match && (end < any_token.Length))
 					{
-						char trigger = any_token[end];
-						if (!MAIL_DELIMITTER.Contains<char>(trigger))
+						char neighbour = any_token[end];
+						if (!MAIL_DELIMITTER.Contains<char>(neighbour))
 						{
 							string any_mail = any_token.Substring(start, end - start + 1);
 							if (RennoVel.Globals.IsValidMailAddress(any_mail))
@@ -1633,8 +1631,8 @@ namespace SsAddin
 			ItemPropertyAccessor wrapper_item, _Condition match_condition, Dictionary<string, string> match_values)
 		{
 			bool exec = false;
-			MAPIFolder apr = null;
-			MAPIFolder apf = null;
+			MAPIFolder root_folder = null;
+			MAPIFolder dest_folder = null;
 			// execute filter copy or move and opened (unread off)
 			try
 			{
@@ -1643,9 +1641,9 @@ namespace SsAddin
 				Store store = account_item.Store;
 				if(store!= null && wrapper_item != null)
 				{
-					apr = store.GetRootFolder();
-					apf = RennoVel.Folders.GetFolder(apr, target_folder.FolderPath);
-					if (apf == null)
+					root_folder = store.GetRootFolder();
+					dest_folder = RennoVel.Folders.GetFolder(root_folder, target_folder.FolderPath);
+					if (dest_folder == null)
 					{
 						FELog(tr("Cannot find target folder:{0}"), target_folder.FolderPath);
 					}
@@ -1653,7 +1651,7 @@ namespace SsAddin
 					{
 						if (!String.IsNullOrEmpty(target_folder.SubFolder))
 						{
-							apf = create_sub_folder(apf, target_folder, match_values);
+							dest_folder = create_sub_folder(dest_folder, target_folder, match_values);
 						}
 						MailItem item = null;
 						try
@@ -1665,7 +1663,7 @@ namespace SsAddin
 									// CopyTo and MoveTo return the item in the destination, and
 									// that returned item is what the log and the read flag refer
 									// to.
-									item = wrapper_item.CopyTo(apf) as MailItem;
+									item = wrapper_item.CopyTo(dest_folder) as MailItem;
 									if (item == null)
 									{
 										FELog(tr("Failed to copy mail item")+ ", "+ 
@@ -1674,7 +1672,7 @@ namespace SsAddin
 									else
 									{
 										exec = true;
-										FLog(tr("Successflly copied mail item"), item, apf);
+										FLog(tr("Successflly copied mail item"), item, dest_folder);
 									}
 								}
 								catch (Exception eCopy)
@@ -1686,7 +1684,7 @@ namespace SsAddin
 							{
 								try
 								{
-									item = wrapper_item.MoveTo(apf) as MailItem;
+									item = wrapper_item.MoveTo(dest_folder) as MailItem;
 									if( item == null)
 									{
 										FELog(tr("Failed to move mail item")+", "+
@@ -1695,7 +1693,7 @@ namespace SsAddin
 									else
 									{
 										exec = true;
-										FLog(tr("Successflly moved mail item"), item, apf);
+										FLog(tr("Successflly moved mail item"), item, dest_folder);
 									}
 								}
 								catch (Exception eMove)
@@ -1728,14 +1726,14 @@ namespace SsAddin
 					tr("Subject: {0}")+", "+
 					tr("Destination folder: {1}")+", "+
 					tr("Error message: {2}")
-					, wrapper_item.Subject, apf?.FullFolderPath, e.Message);
+					, wrapper_item.Subject, dest_folder?.FullFolderPath, e.Message);
 			}
 			finally
 			{
-				// apf may be the same object as apr, so the check avoids releasing one COM
-				// reference twice.
-				if (apf != null && apf != apr) ReleaseComObject(apf);
-				if (apr != null) ReleaseComObject(apr);
+				// dest_folder may be the same object as root_folder, so the check avoids releasing
+				// one COM reference twice.
+				if (dest_folder != null && dest_folder != root_folder) ReleaseComObject(dest_folder);
+				if (root_folder != null) ReleaseComObject(root_folder);
 			}
 			return exec;
 		}
@@ -1784,7 +1782,7 @@ namespace SsAddin
 				{
 					// The subfolder is created only when no child has that path; later items then
 					// reuse it.
-					sel_target = dst_folders.Add(new_sub_folder, Type.Missing) as MAPIFolder;
+					sel_target = dst_folders.Add(new_sub_folder, Type.Missing);
 					FWLog(tr("Created new folder automatically : {0}"), new_sub_folder);
 				}
 			}
@@ -1937,9 +1935,9 @@ namespace SsAddin
 
 			try
 			{
-				SscLimitLogFileAdapter adpater = new SscLimitLogFileAdapter(FilteringLogFile,
+				SscLimitLogFileAdapter adapter = new SscLimitLogFileAdapter(FilteringLogFile,
 					1048576L, 2097152L);
-				FilteringLogger = new SscLogger(adpater);
+				FilteringLogger = new SscLogger(adapter);
 			}
 			catch (Exception e)
 			{
@@ -2048,13 +2046,13 @@ namespace SsAddin
 			MAPIFolder tfolder = null;
 			try
 			{
-				var fMang = new Forms.Filter.FormLogViewer(this);
-				if (fMang.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+				var fViewer = new Forms.Filter.FormLogViewer(this);
+				if (fViewer.ShowDialog() == DialogResult.OK)
 				{
 					// Folder activate on outlook
-					string itemEntryID = fMang.ItemEntryId;
-					string targetEntryID = fMang.FolderEntryId;
-					tfolder = OutlookSession.GetFolderFromID(targetEntryID) as MAPIFolder;
+					string itemEntryID = fViewer.ItemEntryId;
+					string targetEntryID = fViewer.FolderEntryId;
+					tfolder = OutlookSession.GetFolderFromID(targetEntryID);
 					if (tfolder != null)
 					{
 						string targetStoreID = tfolder.StoreID;
@@ -2598,8 +2596,7 @@ namespace SsAddin
 			List<string> comboTrans = new List<string>();
 			foreach (string combo in ctl.Items)
 			{
-				string item_ = tr(combo);
-				comboTrans.Add(item_);
+				comboTrans.Add(tr(combo));
 			}
 			// Items are rebuilt as strings, so any non-string item would fail the cast in the loop
 			// above.

@@ -344,9 +344,8 @@ namespace SsAddin
                             XmlSerializer Serializer = new XmlSerializer(typeof(T));
                             try
                             {
-                                var newData = new T();
                                 // 文字列をデシリアライズして、クラスに格納する
-                                newData = (T)Serializer.Deserialize(sr);
+                                var newData = (T)Serializer.Deserialize(sr);
                                 // Data is replaced before Write runs; if Write or Read fails
                                 // afterwards, the in-memory settings already hold the downloaded
                                 // values.

@@ -97,8 +97,7 @@ namespace SsAddin.Logic
         /// </summary>
         public void Save(RennoVel.ItemInterface item)
         {
-            string str = ToString();
-            item.SaveExtraHeader(Header, str);
+            item.SaveExtraHeader(Header, ToString());
         }
     }
 }

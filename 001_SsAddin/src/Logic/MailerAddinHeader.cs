@@ -19,8 +19,7 @@ namespace SsAddin.Logic
         // %{X-Mailer-Addin}l,SsAddin1.0.0.0
         public void Save(ItemInterface item)
         {
-            string str = item.LoadExtraHeader(Header);
-            string addin_header = make_addin_header(str);
+            string addin_header = make_addin_header(item.LoadExtraHeader(Header));
             item.SaveExtraHeader(Header, addin_header);
         }
 
@@ -59,15 +58,15 @@ namespace SsAddin.Logic
             {
                 // The add-in entry is the file node and version separated by a space, and is
                 // placed before any existing value, joined by a comma.
-                string value1 = string.Format("{0} {1}", Logic.AddinFileNode, Logic.AddinVersion);
+                string addin_entry = string.Format("{0} {1}", Logic.AddinFileNode, Logic.AddinVersion);
 
                 if (!string.IsNullOrEmpty(value))
                 {
-                    result = string.Join(",", value1, value);
+                    result = string.Join(",", addin_entry, value);
                 }
                 else
                 {
-                    result = value1;
+                    result = addin_entry;
                 }
             }
             catch (Exception ex)

@@ -18,8 +18,7 @@ namespace SsAddin.Settings
 
         public bool Check()
         {
-            bool ret = true;
-            return ret;
+            return true;
         }
     }
 

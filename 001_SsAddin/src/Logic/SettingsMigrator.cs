@@ -2,13 +2,6 @@ using RennoVel;
 
 namespace SsAddin.Logic
 {
-    internal class DummyPlaceHolder
-    {
-        public DummyPlaceHolder()
-        {
-        }
-    }
-
     /// <summary>
     /// 設定ファイルの移行処理
     /// </summary>
@@ -16,7 +9,7 @@ namespace SsAddin.Logic
     {
         BizLogic Logic;
         /// <summary>
-        /// Created in the constructor; the migration step shown does not read it.
+        /// Created in the constructor; nothing in this class reads it.
         /// </summary>
         internal SettingsVersionChecker VersionChecker;
 
@@ -40,16 +33,16 @@ namespace SsAddin.Logic
             bool result = false;
             try
             {
-                int currentVersion = Logic.addinLocalSettings.Data.Option.SettingsVersion;
-                int prevVersion = AddinLogic.ProductInformation.SettingsVersion;
-                if (currentVersion < prevVersion)
+                int storedVersion = Logic.addinLocalSettings.Data.Option.SettingsVersion;
+                int productVersion = AddinLogic.ProductInformation.SettingsVersion;
+                if (storedVersion < productVersion)
                 {
                     result = true;
                 }
             }
-            catch (System.Exception g)
+            catch (System.Exception e)
             {
-                AddinLogic.LocalLog?.WriteLine(g.Message);
+                AddinLogic.LocalLog?.WriteLine(e.Message);
             }
             return result;
         }
@@ -67,9 +60,9 @@ namespace SsAddin.Logic
                 Logic.addinLocalSettings.Data.Option.SettingsVersion = AddinLogic.ProductInformation.SettingsVersion;
                 result = Logic.addinLocalSettings.WriteNoInvoke();
             }
-            catch (System.Exception g)
+            catch (System.Exception e)
             {
-                AddinLogic.LocalLog?.WriteLine(g.Message);
+                AddinLogic.LocalLog?.WriteLine(e.Message);
             }
             return result;
         }
@@ -105,9 +98,7 @@ namespace SsAddin.Logic
         /// </summary>
         private bool Migrate()
         {
-            var result = true;
-
-            return result;
+            return true;
         }
     }
 }

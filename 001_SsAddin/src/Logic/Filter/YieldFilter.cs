@@ -170,11 +170,11 @@ namespace SsAddin.Logic.Filter
                     if (mailItem != null)
                     {
                         ItemPropertyAccessor accessor = this.Logic.CreateManagingAccessor(mailItem, 
-                            false, //includeBizPlusHeader (?)
-                            false, //fastResponseMail (?)
-                            false, //includeMailDestination
-                            false, //includeMailSubject
-                            false); //includeMailBody 
+                            false, //is_inline
+                            false, //release_on_close
+                            false, //inspector_child
+                            false, //manage_reply
+                            false); //manage_attachments
                         int rule_count = 0;
                         foreach (RennoVel.BizFilter._TargetFolder target in AccountRule.TargetFolders)
                         {

@@ -187,6 +187,7 @@ namespace SsAddin.Forms.Filter
 			disabledBox.Checked = target?.Disabled ?? false;
 			copyBox.Checked = target?.DoCopy ?? false;
 			openedBox.Checked = target?.Opened ?? false;
+			conditionTree.SelectedNode = null;
 			conditionTree.Nodes.Clear();
 			if (target != null) addNodes(conditionTree.Nodes, target.TopCondition.FirstChild);
 			conditionTree.ExpandAll();

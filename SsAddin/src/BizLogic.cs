@@ -478,19 +478,22 @@ namespace SsAddin
 			if (ApplicationName == null)
 			{
 				ApplicationName = OutlookApplication.Application.Name;
-				int versionType = 0;
-				// A pointer size of 4 means a 32-bit process. versionType combines bitness with
-				// VSTO version: 0 and 1 for 32-bit, 2 and 3 for 64-bit.
-				if (IntPtr.Size == 4)
-				{
-					versionType = (AddinLogic.SupportVSTOVersion == 14) ? 0 : 1;
-				}
-				else
-				{
-					versionType = (AddinLogic.SupportVSTOVersion == 14) ? 2 : 3;
-				}
 				EVersionCheckResult result;
-				LicenseInspector.CheckVersion(ApplicationName, versionType, true, out result);
+				LicenseInspector.CheckVersion(ApplicationName, getVersionType(), true, out result);
+			}
+		}
+
+		private static int getVersionType()
+		{
+			// A pointer size of 4 means a 32-bit process. The version type combines bitness with
+			// VSTO version: 0 and 1 for 32-bit, 2 and 3 for 64-bit.
+			if (IntPtr.Size == 4)
+			{
+				return (AddinLogic.SupportVSTOVersion == 14) ? 0 : 1;
+			}
+			else
+			{
+				return (AddinLogic.SupportVSTOVersion == 14) ? 2 : 3;
 			}
 		}
 
@@ -2253,9 +2256,7 @@ namespace SsAddin
 				{
 					ApplicationName = OutlookApplication.Application.Name;
 				}
-				// The same version type as CheckAddinVersionUp: 0 and 1 for 32-bit, 2 and 3 for 64-bit.
-				int versionType = (IntPtr.Size == 4) ? ((AddinLogic.SupportVSTOVersion == 14) ? 0 : 1) : ((AddinLogic.SupportVSTOVersion == 14) ? 2 : 3);
-				LicenseInspector.VersionCheckSettings(ApplicationName, versionType);
+				LicenseInspector.VersionCheckSettings(ApplicationName, getVersionType());
 			}
 			catch (Exception e)
 			{
